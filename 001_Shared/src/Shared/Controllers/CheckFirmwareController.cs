@@ -1,0 +1,31 @@
+using System.Linq;
+using Shared.Utils;
+using Xamarin.Forms;
+
+namespace Shared.Controllers
+{
+	/// <summary>
+	/// Contains utilities for checking firmware version.
+	/// </summary>
+	public class CheckFirmwareController
+	{
+		public static bool CheckFirmware(Page page, Optional<string> version, string minVersion)
+		{
+			bool needUpdate = !string.IsNullOrWhiteSpace((string)version);
+			var cleanVersion = needUpdate
+				? version.Value.Replace("Version ", "").Split(" -").FirstOrDefault()
+				: null;
+
+			needUpdate = !string.IsNullOrWhiteSpace(cleanVersion);
+			if (needUpdate && string.Compare(cleanVersion, minVersion, true) < 0)
+			{
+				needUpdate = false;
+
+				var message = string.Format(SharedTranslations.WarningLowFirmware, cleanVersion, minVersion);
+				page.DisplayAlert(SharedTranslations.GeneralWarning, message, SharedTranslations.GeneralOK);
+			}
+
+			return needUpdate;
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Json;
+using System.Linq;
+using System.Text;
+
+using Shared.Utils;
+
+namespace Shared.Api.Requests.Group
+{
+    class GroupRequests
+    {
+        public static SessionRequest<IEnumerable<JsonGroupEntry>> RequestGroups(
+            ISession session
+        )
+        {
+            const String action = "app_group_logstate";
+
+            return session.RequestAsync(action: action).Map(map: stream =>
+                (stream?.LoadJson().Value as JsonArray)
+                    ?.OfType<JsonObject>()
+                    .Select(v => new JsonGroupEntry(value: v))
+            );
+        }
+
+        public static SessionRequest<JsonSetGroupStateResponse> RequestSetGroupState(
+            ISession session,
+            String groupId,
+            Boolean? incomming,
+            Boolean? outgoing
+        )
+        {
+            if (groupId == null || (!incomming.HasValue && !outgoing.HasValue))
+            {
+                return new SessionRequest<JsonSetGroupStateResponse>(
+                    responseAsync: System.Threading.Tasks.Task.FromResult(result: new SessionResponse<JsonSetGroupStateResponse>(
+                        response: new JsonSetGroupStateResponse(
+                            value: new JsonObject())
+                        {
+                            Successful = groupId != null,
+                        }))
+                );
+            }
+
+            StringBuilder accumulator = new StringBuilder(value: "app_group_logchange");
+
+            String action = accumulator
+                .AppendHttpQuery(parameter: new[]
+                {
+                    KeyValuePair.Create(key: "grpId", value: groupId).ToOptional(),
+                    incomming.NotNull().Map(map:
+                        v => KeyValuePair.Create(key: "kommend", value: v.ToNumericString()) 
+                    ),
+                    outgoing.NotNull().Map(map:
+                        v => KeyValuePair.Create(key: "gehend", value: v.ToNumericString()) 
+                    ),
+                }.SelectIfSet().ToArray()).ToString();
+
+            
+            SessionRequest<Stream>  request = session.RequestAsync(action: action);
+
+            return request.Map(map: stream =>
+                stream?.LoadJson().Value is JsonObject v
+                    ? new JsonSetGroupStateResponse(value: v)
+                    : null
+            );
+        }
+    }
+}

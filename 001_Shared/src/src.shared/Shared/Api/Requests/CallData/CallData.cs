@@ -1,0 +1,9 @@
+namespace Shared.Api.Requests.CallData
+{
+    public enum CallDirection
+    {
+        Unknown,
+        Incomming,
+        Outgoing
+    }
+}

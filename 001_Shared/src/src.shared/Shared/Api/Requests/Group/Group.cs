@@ -1,0 +1,9 @@
+namespace Shared.Api.Requests.Group
+{
+    internal enum GroupState
+    {
+        Disabled,
+        Enabled,
+        FixedEnabled
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Api.Requests.MsnCallForwarding
+{
+    public enum MsnCallForwardingType
+    {
+        Unconditional,
+        Busy,
+        NoReply
+    }
+}

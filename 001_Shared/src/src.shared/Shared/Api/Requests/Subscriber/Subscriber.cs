@@ -1,0 +1,10 @@
+namespace Shared.Api.Requests.Subscriber
+{
+    public enum SubscriberCallForwardingType
+    {
+        Unconditional,
+        Busy,
+        NoReply,
+        Parallel
+    }
+}

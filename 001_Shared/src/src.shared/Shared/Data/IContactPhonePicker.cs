@@ -1,0 +1,11 @@
+using System;
+
+namespace Shared.Data
+{
+    public interface IContactPhonePicker
+    {
+        event Action<IContactPhonePicker, string> Picked;
+
+        void RequestPick();
+    }
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Json;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading.Tasks;
+using Shared.Logger;
+using Shared.Utils;
+
+namespace Shared.Api.Requests.Configuration
+{
+    class ConfigurationRequests
+    {
+        public static SessionRequest<IEnumerable<JsonConfigurationEntry>> RequestConfigurations(ISession session)
+        {
+            string baseAddress = "app_konfig_get?configs";
+
+            return session.RequestAsync(baseAddress).Map(stream =>
+            {
+                JsonArray array = stream == null ? null : RequestUtils.LoadJson(stream).Value as JsonArray;
+                if (array == null)
+                    return null;
+
+                return array.OfType<JsonObject>().Select(v => new JsonConfigurationEntry(v));
+            });
+        }
+
+        public static SessionRequest<Optional<bool>> RequestAutoswitch(ISession session)
+        {
+            string baseAddress = "app_konfig_get?autoswitch";
+
+            return session.RequestAsync(baseAddress).Map(stream =>
+            {
+                JsonObject obj = stream == null ? null : RequestUtils.LoadJson(stream).Value as JsonObject;
+                string value = obj == null ? null : RequestUtils.GetOptionalString(obj, "autoswitch").Value;
+                return Optional.ToOptional(ParseUtils.ParseBoolean(value));
+            });
+        }
+
+        public static SessionRequest<bool> RequestSetConfiguration(ISession session, string configurationId, bool? autoswitch)
+        {
+            if (configurationId == null && !autoswitch.HasValue)
+                return new SessionRequest<bool>(Task.FromResult(new SessionResponse<bool>(true)));
+
+            string baseAddress = "app_konfig_set";
+            string address = StringUtils.AppendHttpQuery(new StringBuilder(baseAddress), Optional.SelectIfSet(new[]
+            {
+                Optional.NotNull(configurationId).Map(v => KeyValuePair.Create("configId", v)),
+                Optional.NotNull(autoswitch).Map(v => KeyValuePair.Create("autoswitch", RequestUtils.ToNumericString(v))),
+            })).ToString();
+
+            return session.RequestAsync(address).Map(RequestUtils.IsSuccessful);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Android.App;
+using Android.Content;
+using Android.Views.InputMethods;
+using Java.Lang;
+
+namespace Shared.Utils
+{
+    /// <summary>
+    /// Helper class to support hiding the keyboard for the Editor and Entry controls. This is bug in Xamarin Forms itself (see https://github.com/xamarin/Xamarin.Forms/issues/4971).
+    /// </summary>
+    static class KeyboardUtils
+    {
+        public static void HideKeyboard()
+        {
+            if (Android.App.Application.Context is Activity a &&
+                a.GetSystemService(Context.InputMethodService) is InputMethodManager im)
+            {
+                var currentFocus = a.CurrentFocus;
+                var windowToken = currentFocus?.WindowToken;
+                im.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
+                a.Window.DecorView.ClearFocus();
+            }
+        }
+    }
+}
