@@ -77,6 +77,13 @@ namespace Xamarin.Forms
 	/// <summary>Base of views that take typed input.</summary>
 	public class InputView : View
 	{
+		public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView));
+
+		public Keyboard Keyboard
+		{
+			get => (Keyboard)GetValue(KeyboardProperty);
+			set => SetValue(KeyboardProperty, value);
+		}
 	}
 
 	/// <summary>Recognizes a gesture on a view.</summary>

@@ -190,8 +190,8 @@ namespace Shared.Data
             var state = new JsonState(new JsonObject()) { Folder = NotNull(Folder.Subpath), UserName = NotNullOrWhiteSpace(UserName), CallThroughNumber = NotNullOrWhiteSpace(CallThroughNumber) };
             Cipher.Encrypt(SelectIfSet(new[]
             {
-                ToOptional(new Cipher.Transformation(Pin, v => state.Pin = v)),
-                SaveCredentials ? ToOptional(new Cipher.Transformation(Password, v => state.Password = v)) : default(Optional<Cipher.Transformation>)
+                new Cipher.Transformation(Pin, v => state.Pin = v).ToOptional(),
+                SaveCredentials ? new Cipher.Transformation(Password, v => state.Password = v).ToOptional() : default(Optional<Cipher.Transformation>)
             }));
             return state.Json;
         }

@@ -34,16 +34,16 @@ namespace Shared.Utils
 
         public Optional<T> OrOptionalDefault(Func<Optional<T>> supplier) => IsSet ? this : supplier();
 
-        public Optional<V> Map<V>(Func<T, V> mapping)
+        public Optional<V> Map<V>(Func<T, V> map)
         {
             var value = this;
-            return value.IsSet ? new Optional<V>(mapping(value.Value)) : new Optional<V>();
+            return value.IsSet ? new Optional<V>(map(value.Value)) : new Optional<V>();
         }
 
-        public Optional<V> Map<V>(Func<T, Optional<V>> mapping)
+        public Optional<V> Map<V>(Func<T, Optional<V>> map)
         {
             var value = this;
-            return value.IsSet ? mapping(value.Value) : new Optional<V>();
+            return value.IsSet ? map(value.Value) : new Optional<V>();
         }
 
         public Optional<V> Cast<V>() => IsSet && (object)Value is V value ? new Optional<V>(value) : new Optional<V>();

@@ -87,6 +87,20 @@ namespace Shared.Utils
 
         public static void SetOptionalLong<K>(this IDictionary<K, JsonValue> instance, K key, Optional<long> value) => instance.SetOptional(key, value.Map(b => new JsonPrimitive(b)));
 
+        // Plain forms of the extension methods above, for callers importing this class with `using static`
+        // (which brings no extension method into scope).
+        public static Optional<string> GetOptionalString(JsonObject instance, string key) => instance.GetOptionalString<string, JsonValue>(key);
+
+        public static void SetOptionalString(JsonObject instance, string key, Optional<string> value) => instance.SetOptionalString<string>(key, value);
+
+        public static Optional<int> GetOptionalInt(JsonObject instance, string key) => instance.GetOptionalInt<string, JsonValue>(key);
+
+        public static void SetOptionalInt(JsonObject instance, string key, Optional<int> value) => instance.SetOptionalInt<string>(key, value);
+
+        public static Optional<bool> GetOptionalNumericBoolean(JsonObject instance, string key) => instance.GetOptionalNumericBoolean<string, JsonValue>(key);
+
+        public static void SetOptionalNumericBoolean(JsonObject instance, string key, Optional<bool> value) => instance.SetOptionalNumericBoolean<string>(key, value);
+
         public static Optional<bool> ParseNumericBoolean(this string value) => string.Equals(value, "1") ? new Optional<bool>(true) :
             string.Equals(value, "0") ? new Optional<bool>(false) :
             new Optional<bool>();

@@ -16,11 +16,11 @@ namespace Shared.Utils
             return Uri.EscapeDataString(httpQuery);
         }
 
-        public static StringBuilder AppendHttpQuery(this StringBuilder stringBuilder, IEnumerable<KeyValuePair<string, string>> parameters)
+        public static StringBuilder AppendHttpQuery(this StringBuilder stringBuilder, IEnumerable<KeyValuePair<string, string>> parameter)
         {
             stringBuilder.Append('?');
 
-            foreach (var keyValuePair in parameters ?? Enumerable.Empty<KeyValuePair<string, string>>())
+            foreach (var keyValuePair in parameter ?? Enumerable.Empty<KeyValuePair<string, string>>())
                 stringBuilder.Append(keyValuePair.Key).Append('=').Append(keyValuePair.Value).Append('&');
 
             return stringBuilder.Remove(stringBuilder.Length - 1, 1);
@@ -31,7 +31,7 @@ namespace Shared.Utils
             return value.Split(seperator, StringSplitOptions.None);
         }
 
-        public static string ReplaceNullOrWhitespace(string value, string replacement)
+        public static string ReplaceNullOrWhitespace(this string value, string replacement)
         {
             return string.IsNullOrWhiteSpace(value) ? replacement : value;
         }

@@ -117,7 +117,7 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
                 {
                     bool successful = true;
                     {
-                        var response = await FaxVoiceMailRequests.RequestStorageInfo(session).ToAwaitable(cancellationToken);
+                        var response = (await FaxVoiceMailRequests.RequestStorageInfo(session).ToAwaitable(cancellationToken)).Value;
                         if (successful = response.Successful)
                             m_storageInfo = response.Result
                                 ?? new JsonFaxVoiceMailStorageInfo(new JsonObject());
@@ -135,14 +135,14 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
                     IEnumerable<JsonMessageBox> messageBoxes = null;
                     if (successful)
                     {
-                        var response = await FaxVoiceMailRequests.RequestMessageBoxes(session).ToAwaitable(cancellationToken);
+                        var response = (await FaxVoiceMailRequests.RequestMessageBoxes(session).ToAwaitable(cancellationToken)).Value;
                         if (successful &= response.Successful)
                             messageBoxes = response.Result
                                 ?? Enumerable.Empty<JsonMessageBox>();
                     }
                     if (successful)
                     {
-                        var response = await FaxVoiceMailRequests.RequestMessages(session).ToAwaitable(cancellationToken);
+                        var response = (await FaxVoiceMailRequests.RequestMessages(session).ToAwaitable(cancellationToken)).Value;
                         if (successful &= response.Successful)
                         {
                             m_messageBoxes = messageBoxes;
@@ -210,7 +210,7 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
                 MessageDirectory = string.IsNullOrWhiteSpace(m_messageDirectoryPath.Path) ? default(
                     Optional<string>) : m_messageDirectoryPath.Subpath,
                 PendingRequests = Optional.NotEmpty<IEnumerable<JsonPendingRequest>>(m_pendingRequests),
-                LocalyRemovedMessages = Optional.ToOptional<IEnumerable<MessageId>>(m_localyRemovedMessages)
+                LocalyRemovedMessages = new Optional<IEnumerable<MessageId>>(m_localyRemovedMessages)
             };
             RequestUtils.SaveJson(target, state.Json);
         }
@@ -358,9 +358,9 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
             private static Deferred<Dictionary<string, RequestType>> requestTypeDeserializer
                 = Deferred.Create(() => new Dictionary<string, RequestType>()
                 {
-                    {"SetBox", RequestType.SetBox},
-                    {"SetMessage", RequestType.SetMessage},
-                    {"DeleteMessage", RequestType.DeleteMessage}
+                    {"SetBox", CachedFaxVoiceMailRequests.RequestType.SetBox},
+                    {"SetMessage", CachedFaxVoiceMailRequests.RequestType.SetMessage},
+                    {"DeleteMessage", CachedFaxVoiceMailRequests.RequestType.DeleteMessage}
                 });
 
             private static Deferred<Dictionary<RequestType, string>> requestTypeSerializer

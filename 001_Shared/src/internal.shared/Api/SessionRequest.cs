@@ -11,10 +11,10 @@ namespace Shared.Api
 	{
 		/// <summary>   Map the given task asynchronous. </summary>
 		/// <typeparam name="V">    The target type. </typeparam>
-		/// <param name="mapper">   The mapper converting values of type <typeparamref name="T"/>
+		/// <param name="map">      The mapper converting values of type <typeparamref name="T"/>
 		/// into values of type <typeparamref name="V"/> </param>
 		/// <returns>   A Task&lt;T&gt; </returns>
-		public SessionRequest<V> Map<V>(Func<T,V> mapper)
+		public SessionRequest<V> Map<V>(Func<T,V> map)
 		{
 			return new SessionRequest<V>(
 				this.Task.ContinueWith(
@@ -24,7 +24,7 @@ namespace Shared.Api
 						{
 							return default(SessionResponse<V>);
 						}
-						return task.Result.Map(mapper);
+						return task.Result.Map(map);
 					}), this.Cancel);
 		}
 
@@ -53,6 +53,11 @@ namespace Shared.Api
 		/// <summary>   Initialises a new instance of the Shared.Api.SessionRequest`1 class. </summary>
 		/// <param name="provider"> The task provider function. </param>
 		public SessionRequest(Func<System.Threading.CancellationToken, Task<SessionResponse<T>>> provider) : base(provider)
+		{ }
+
+		/// <summary>   Initialises a new instance of the Shared.Api.SessionRequest`1 class, which can't be cancelled. </summary>
+		/// <param name="responseAsync">    The task for the result of the request. </param>
+		public SessionRequest(Task<SessionResponse<T>> responseAsync) : base(responseAsync, null)
 		{ }
 	}
 

@@ -38,6 +38,8 @@ namespace Shared.Api.Requests.PhoneBook
 
         private static readonly string defaultMapping = "default";
 
+        public Optional<PhoneBookCategoryType> Type => GetOptionalString(Json, typeMapping).Map(v => typeDeserializer.Value.GetOptional(v));
+
         private static readonly string typeMapping = "type";
 
         private static Deferred<Dictionary<string, PhoneBookCategoryType>> typeDeserializer =

@@ -30,7 +30,7 @@ namespace Shared.Api.Requests.Subscriber
 
         public Optional<int> NoReplyTimeout
         {
-            get => GetOptional<string, JsonValue, int>(Json, noReplyTimeoutMapping, ParseInt);
+            get => Json.GetOptional<string, JsonValue, int>(noReplyTimeoutMapping, ParseInt);
             set => SetOptionalString(Json, noReplyTimeoutMapping, value.Map(ParseUtils.ToString));
         }
 

@@ -23,6 +23,8 @@ namespace Shared.Api.Requests.SystemInfo
 
         private static readonly string pbxNameMapping = "pbx";
 
+        public Optional<PbxType> Type => GetOptionalString(Json, typeMapping).Map(v => typeDeserializer.Value.GetOptional(v));
+
         private static readonly string typeMapping = "pbxType";
 
         private static Deferred<Dictionary<string, PbxType>> typeDeserializer =

@@ -16,6 +16,11 @@ namespace Shared.Api.CachedRequests.PhoneBook
             Entries = entries;
         }
 
+        public CachedPhoneBookCategory(JsonPhoneBookCategory value, IDictionary<string, IEnumerable<JsonPhoneBookEntry>> entriesByCategory)
+            : this(value, (value.Id.Map(id => entriesByCategory.GetOptional(id)).Value ?? Enumerable.Empty<JsonPhoneBookEntry>()).Select(v => new CachedPhoneBookEntry(v)))
+        {
+        }
+
         public Optional<string> Id => m_value.Id;
 
         public Optional<string> Name => m_value.Name;

@@ -230,9 +230,9 @@ namespace Shared.Api.CachedRequests.Subscriber
             private static Deferred<Dictionary<string, RequestType>> requestTypeDeserializer
                 = Deferred.Create(() => new Dictionary<string, RequestType>
                 {
-                    {"SetCallWaiting", RequestType.SetCallWaiting},
-                    {"SetCallProtection", RequestType.SetCallProtection},
-                    {"SetForwarding", RequestType.SetForwarding}
+                    {"SetCallWaiting", CachedSubscriberRequests.RequestType.SetCallWaiting},
+                    {"SetCallProtection", CachedSubscriberRequests.RequestType.SetCallProtection},
+                    {"SetForwarding", CachedSubscriberRequests.RequestType.SetForwarding}
                 });
 
             private static Deferred<Dictionary<RequestType, string>> requestTypeSerializer

@@ -68,7 +68,7 @@ namespace Shared.Api.CachedRequests.MsnCallForwarding
         {
             var state = new JsonState(new JsonObject())
             {
-                Forwardings = m_forwardings,
+                Forwardings = m_forwardings.ToOptional(),
                 PendingRequests = m_pendingRequests
             };
             RequestUtils.SaveJson(target, state.Json);

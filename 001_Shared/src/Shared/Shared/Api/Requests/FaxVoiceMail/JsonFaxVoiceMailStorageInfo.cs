@@ -66,6 +66,10 @@ namespace Shared.Api.Requests.FaxVoiceMail
             = "showSDInfos";
 
 
+        public Optional<FaxVoiceMailStorageType> Type => Json.GetOptionalString(typeMapping).Map(v => typeDeserializer.Value.GetOptional(v));
+
+        public Optional<FaxVoiceMailStorageStatus> Status => Json.GetOptionalString(statusMapping).Map(v => statusDeserializer.Value.GetOptional(v));
+
         public Optional<string> FreeSpace
         {
             get => Json.GetOptionalString(freeSpaceMapping);

@@ -35,7 +35,7 @@ namespace Shared.Api.Requests.Group
             {
                 return new SessionRequest<JsonSetGroupStateResponse>(
                     responseAsync: System.Threading.Tasks.Task.FromResult(result: new SessionResponse<JsonSetGroupStateResponse>(
-                        response: new JsonSetGroupStateResponse(
+                        content: new JsonSetGroupStateResponse(
                             value: new JsonObject())
                         {
                             Successful = groupId != null,

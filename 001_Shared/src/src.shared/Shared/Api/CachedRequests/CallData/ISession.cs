@@ -6,7 +6,7 @@ namespace Shared.Api
 {
     public interface ISession
     {
-        SessionRequest<Stream> RequestAsync(string command);
+        SessionRequest<Stream> RequestAsync(string action);
 
         Task Close(bool cancel);
     }

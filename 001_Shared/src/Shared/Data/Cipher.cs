@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Shared.Utils;
+
+namespace Shared.Data
+{
+	/// <summary>
+	/// Encrypts the secrets (password, PIN) kept in the app's settings: AES with the app's key and a random IV per value, as base64.
+	/// </summary>
+	public static class Cipher
+	{
+		private static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("TAPI Mobile / FMC App settings"));
+
+		/// <summary>
+		/// A value to encrypt or decrypt and where the result goes.
+		/// </summary>
+		public class Transformation
+		{
+			/// <summary>
+			/// Creates a transformation of <paramref name="value"/> whose result is passed to <paramref name="setter"/>.
+			/// </summary>
+			public Transformation(string value, Action<Optional<string>> setter)
+			{
+				Value = value;
+				Setter = setter;
+			}
+
+			/// <summary>
+			/// Gets the value to transform.
+			/// </summary>
+			public string Value { get; }
+
+			/// <summary>
+			/// Gets the function receiving the result (not set if the value is null or can't be decrypted).
+			/// </summary>
+			public Action<Optional<string>> Setter { get; }
+		}
+
+		/// <summary>
+		/// Encrypts the value of each transformation and passes the result to its setter.
+		/// </summary>
+		public static void Encrypt(IEnumerable<Transformation> transformations)
+		{
+			foreach (var transformation in transformations)
+			{
+				transformation.Setter(Encrypt(transformation.Value));
+			}
+		}
+
+		/// <summary>
+		/// Decrypts the value of each transformation and passes the result to its setter.
+		/// </summary>
+		public static void Decrypt(Transformation[] transformations)
+		{
+			foreach (var transformation in transformations)
+			{
+				transformation.Setter(Decrypt(transformation.Value));
+			}
+		}
+
+		private static Optional<string> Encrypt(string value)
+		{
+			if (value == null)
+			{
+				return new Optional<string>();
+			}
+
+			using (var aes = Aes.Create())
+			{
+				aes.Key = key;
+				aes.GenerateIV();
+				var encrypted = aes.EncryptCbc(Encoding.UTF8.GetBytes(value), aes.IV);
+				var result = new byte[aes.IV.Length + encrypted.Length];
+				aes.IV.CopyTo(result, 0);
+				encrypted.CopyTo(result, aes.IV.Length);
+				return Convert.ToBase64String(result);
+			}
+		}
+
+		private static Optional<string> Decrypt(string value)
+		{
+			try
+			{
+				var data = value == null ? null : Convert.FromBase64String(value);
+				if (data == null || data.Length < 32 || data.Length % 16 != 0)
+				{
+					return new Optional<string>();
+				}
+
+				using (var aes = Aes.Create())
+				{
+					aes.Key = key;
+					var iv = new byte[16];
+					Array.Copy(data, iv, iv.Length);
+					return Encoding.UTF8.GetString(aes.DecryptCbc(new ReadOnlySpan<byte>(data, 16, data.Length - 16), iv));
+				}
+			}
+			catch (FormatException)
+			{
+				return new Optional<string>();
+			}
+			catch (CryptographicException)
+			{
+				return new Optional<string>();
+			}
+		}
+	}
+}
