@@ -1,38 +1,95 @@
 // Stand-in for Xamarin.Forms: the application and the device.
+using System.Text.Json;
+using Xamarin.Forms.StandIn;
+
 namespace Xamarin.Forms
 {
 	/// <summary>The app: its main page, its resources and its saved properties.</summary>
 	public class Application : Element
 	{
-		Page m_mainPage;
+		const string PropertiesFile = "properties.json";
+
+		internal static readonly BindableProperty MainPageProperty = BindableProperty.CreateChild(nameof(MainPage), typeof(Page), typeof(Application));
+
+		bool m_sleeping;
+
+		/// <summary>Makes this the current application; loads <see cref="Properties"/> from the host's data folder.</summary>
+		public Application()
+		{
+			Current = this;
+			NavigationProxy.Modals.Clear();
+			var file = Host.DataFolder == null ? null : Path.Combine(Host.DataFolder, PropertiesFile);
+			if (file != null && File.Exists(file))
+				foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)))
+					Properties[pair.Key] = pair.Value;
+		}
 
 		/// <summary>The running application.</summary>
 		public static Application Current { get; set; }
 
+		/// <summary>The root page; a new one appears in place of the old one.</summary>
 		public Page MainPage
 		{
-			get => m_mainPage;
+			get => (Page)GetValue(MainPageProperty);
 			set
 			{
-				m_mainPage = value;
-				if (value != null)
-					value.Parent = this;
-				OnPropertyChanged(nameof(MainPage));
+				var old = MainPage;
+				SetValue(MainPageProperty, value);
+				if (old == value)
+					return;
+				old?.SendDisappearing();
+				value?.SendAppearing();
 			}
 		}
 
 		public ResourceDictionary Resources { get; set; }
 
-		/// <summary>Values kept between runs of the app.</summary>
+		/// <summary>Values kept between runs of the app (strings).</summary>
 		public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
 
+		/// <summary>Writes <see cref="Properties"/> to the host's data folder.</summary>
 		public Task SavePropertiesAsync()
 		{
+			if (Host.DataFolder != null)
+			{
+				Directory.CreateDirectory(Host.DataFolder);
+				var values = Properties.ToDictionary(p => p.Key, p => p.Value as string ?? p.Value?.ToString());
+				File.WriteAllText(Path.Combine(Host.DataFolder, PropertiesFile), JsonSerializer.Serialize(values));
+			}
 			return Task.CompletedTask;
+		}
+
+		protected virtual void OnStart()
+		{
+		}
+
+		protected virtual void OnSleep()
+		{
 		}
 
 		protected virtual void OnResume()
 		{
+		}
+
+		internal void SendStart()
+		{
+			OnStart();
+		}
+
+		internal void SendSleep()
+		{
+			if (m_sleeping)
+				return;
+			m_sleeping = true;
+			OnSleep();
+		}
+
+		internal void SendResume()
+		{
+			if (!m_sleeping)
+				return;
+			m_sleeping = false;
+			OnResume();
 		}
 	}
 
@@ -41,10 +98,10 @@ namespace Xamarin.Forms
 	{
 		public static string RuntimePlatform => "Android";
 
-		/// <summary>Runs <paramref name="action"/> on the main thread.</summary>
+		/// <summary>Posts <paramref name="action"/> to the main thread (runs it at once when the host runs no main thread).</summary>
 		public static void BeginInvokeOnMainThread(Action action)
 		{
-			action();
+			MainThread.Post(action);
 		}
 	}
 }

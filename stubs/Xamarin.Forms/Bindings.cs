@@ -1,5 +1,7 @@
 // Stand-in for Xamarin.Forms: bindings, value converters, commands and templates.
+using System.ComponentModel;
 using System.Globalization;
+using System.Reflection;
 using System.Windows.Input;
 
 namespace Xamarin.Forms
@@ -20,6 +22,9 @@ namespace Xamarin.Forms
 
 		public BindingMode Mode { get; set; }
 		public string StringFormat { get; set; }
+		internal abstract string PathText { get; }
+		internal abstract IValueConverter ValueConverter { get; }
+		internal abstract object Parameter { get; }
 	}
 
 	/// <summary>Binds a target property to a path on the binding context or on <see cref="Source"/>.</summary>
@@ -43,6 +48,9 @@ namespace Xamarin.Forms
 		public object Source { get; set; }
 		public IValueConverter Converter { get; set; }
 		internal object ConverterParameter { get; set; }
+		internal override string PathText => Path;
+		internal override IValueConverter ValueConverter => Converter;
+		internal override object Parameter => ConverterParameter;
 	}
 
 	/// <summary>Binds a property of a template's view to a path on the templated parent.</summary>
@@ -64,6 +72,148 @@ namespace Xamarin.Forms
 		public string Path { get; set; }
 		public IValueConverter Converter { get; set; }
 		internal object ConverterParameter { get; set; }
+		internal override string PathText => Path;
+		internal override IValueConverter ValueConverter => Converter;
+		internal override object Parameter => ConverterParameter;
+	}
+
+	// A binding at work on one target property: follows its source along the path and writes back when two-way.
+	sealed class BindingExpression
+	{
+		readonly BindableObject m_target;
+		readonly BindableProperty m_property;
+		readonly BindingBase m_binding;
+		readonly string[] m_path;
+		readonly List<INotifyPropertyChanged> m_observed = new List<INotifyPropertyChanged>();
+		object m_owner;
+		PropertyInfo m_last;
+		bool m_pushing;
+
+		internal BindingExpression(BindableObject target, BindableProperty property, BindingBase binding)
+		{
+			m_target = target;
+			m_property = property;
+			m_binding = binding;
+			m_path = string.IsNullOrEmpty(binding.PathText) ? new string[0] : binding.PathText.Split('.');
+		}
+
+		internal bool IsTemplate => m_binding is TemplateBinding;
+
+		BindingMode Mode => m_binding.Mode == BindingMode.Default ? m_property.DefaultBindingMode : m_binding.Mode;
+
+		object Source
+		{
+			get
+			{
+				if (m_binding is Binding binding)
+					return binding.Source ?? m_target.BindingContext;
+				// The templated parent: the templated view whose template root holds the target.
+				for (Element child = m_target as Element, parent = child?.Parent; parent != null; child = parent, parent = parent.Parent)
+					if (parent is TemplatedView view && view.TemplateRoot == child)
+						return view;
+				return null;
+			}
+		}
+
+		internal void OnContextChanged()
+		{
+			if (m_binding is Binding binding && binding.Source == null)
+				Apply();
+		}
+
+		// Reads the path (subscribing along it) and sets the target; an unresolved path gives the property's default.
+		internal void Apply()
+		{
+			Detach();
+			var value = Source;
+			var resolved = value != null;
+			foreach (var name in m_path)
+			{
+				if (value == null)
+				{
+					resolved = false;
+					break;
+				}
+				if (value is INotifyPropertyChanged notifying)
+				{
+					notifying.PropertyChanged += OnSourceChanged;
+					m_observed.Add(notifying);
+				}
+				m_owner = value;
+				m_last = FindProperty(value.GetType(), name);
+				if (m_last == null)
+				{
+					resolved = false;
+					break;
+				}
+				value = m_last.GetValue(value);
+			}
+			if (!resolved)
+				value = m_property.DefaultValue;
+			else
+			{
+				if (m_binding.ValueConverter != null)
+					value = m_binding.ValueConverter.Convert(value, m_property.ReturnType, m_binding.Parameter, CultureInfo.CurrentCulture);
+				if (m_binding.StringFormat != null)
+					value = string.Format(m_binding.StringFormat, value);
+			}
+			m_target.SetLocal(m_property, value);
+		}
+
+		internal void PushBack()
+		{
+			if (m_pushing || Mode != BindingMode.TwoWay || m_last == null || !m_last.CanWrite)
+				return;
+			var value = m_target.GetValue(m_property);
+			if (m_binding.ValueConverter != null)
+				value = m_binding.ValueConverter.ConvertBack(value, m_last.PropertyType, m_binding.Parameter, CultureInfo.CurrentCulture);
+			var type = Nullable.GetUnderlyingType(m_last.PropertyType) ?? m_last.PropertyType;
+			try
+			{
+				if (value != null && !type.IsInstanceOfType(value))
+					value = Convert.ChangeType(value, type, CultureInfo.CurrentCulture);
+			}
+			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+			{
+				return;
+			}
+			m_pushing = true;
+			try
+			{
+				m_last.SetValue(m_owner, value);
+			}
+			finally
+			{
+				m_pushing = false;
+			}
+		}
+
+		internal void Detach()
+		{
+			foreach (var notifying in m_observed)
+				notifying.PropertyChanged -= OnSourceChanged;
+			m_observed.Clear();
+			m_owner = null;
+			m_last = null;
+		}
+
+		void OnSourceChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (string.IsNullOrEmpty(e.PropertyName) || m_path.Contains(e.PropertyName))
+				Apply();
+		}
+
+		// The most derived public property of that name (derived classes hide some with `new`).
+		static PropertyInfo FindProperty(Type type, string name)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				var property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				if (property != null && property.GetIndexParameters().Length == 0)
+					return property;
+			}
+			return null;
+		}
 	}
 
 	/// <summary>A command that runs a delegate.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms: cells and list views.
 using System.Collections;
+using System.Collections.Specialized;
 
 namespace Xamarin.Forms
 {
@@ -12,18 +13,12 @@ namespace Xamarin.Forms
 	/// <summary>A row that shows a view.</summary>
 	public class ViewCell : Cell
 	{
-		View m_view;
+		internal static readonly BindableProperty ViewProperty = BindableProperty.CreateChild(nameof(View), typeof(View), typeof(ViewCell));
 
 		public View View
 		{
-			get => m_view;
-			set
-			{
-				m_view = value;
-				if (value != null)
-					value.Parent = this;
-				OnPropertyChanged(nameof(View));
-			}
+			get => (View)GetValue(ViewProperty);
+			set => SetValue(ViewProperty, value);
 		}
 	}
 
@@ -50,16 +45,19 @@ namespace Xamarin.Forms
 		}
 	}
 
-	/// <summary>A list of rows, one cell per item.</summary>
+	/// <summary>A list of rows, one cell per item, following changes of the items.</summary>
 	public class ListView : ItemsView<Cell>
 	{
 		public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
 		public static readonly BindableProperty SeparatorColorProperty = BindableProperty.Create("SeparatorColor", typeof(Color), typeof(ListView));
-		internal static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(object), typeof(ListView));
+		internal static readonly BindableProperty HeaderProperty = BindableProperty.CreateChild(nameof(Header), typeof(object), typeof(ListView));
 		public static readonly BindableProperty HeaderTemplateProperty = BindableProperty.Create("HeaderTemplate", typeof(DataTemplate), typeof(ListView));
 		public static readonly BindableProperty FooterProperty = BindableProperty.Create("Footer", typeof(object), typeof(ListView));
 		public static readonly BindableProperty FooterTemplateProperty = BindableProperty.Create("FooterTemplate", typeof(DataTemplate), typeof(ListView));
 		internal static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.TwoWay);
+
+		readonly List<Cell> m_cells = new List<Cell>();
+		INotifyCollectionChanged m_observed;
 
 		public event EventHandler<ItemTappedEventArgs> ItemTapped;
 		public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
@@ -76,18 +74,82 @@ namespace Xamarin.Forms
 			set => SetValue(HeaderProperty, value);
 		}
 
+		/// <summary>The selected item; each change raises <see cref="ItemSelected"/>.</summary>
 		public object SelectedItem
 		{
 			get => GetValue(SelectedItemProperty);
 			set => SetValue(SelectedItemProperty, value);
 		}
 
-		// The row of item was tapped: it becomes the selected item.
-		internal void SendItemTapped(object item)
+		// The cells, one per item, in the order of the items.
+		internal IReadOnlyList<Cell> Cells => m_cells;
+
+		// The row of cell was tapped: its item becomes the selected item, then ItemTapped.
+		internal void TapRow(Cell cell)
 		{
+			var item = cell.BindingContext;
 			SelectedItem = item;
-			ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs());
 			ItemTapped?.Invoke(this, new ItemTappedEventArgs(item));
+		}
+
+		internal override void OnValueChanged(BindableProperty property, object old, object value)
+		{
+			base.OnValueChanged(property, old, value);
+			if (property == ItemsSourceProperty || property == ItemTemplateProperty)
+				Reset();
+			else if (property == SelectedItemProperty)
+				ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value));
+		}
+
+		void Reset()
+		{
+			if (m_observed != null)
+				m_observed.CollectionChanged -= OnItemsChanged;
+			m_observed = ItemsSource as INotifyCollectionChanged;
+			if (m_observed != null)
+				m_observed.CollectionChanged += OnItemsChanged;
+			RemoveCells(0, m_cells.Count);
+			foreach (var item in ItemsSource ?? new object[0])
+				m_cells.Add(CreateCell(item));
+		}
+
+		Cell CreateCell(object item)
+		{
+			var cell = ItemTemplate?.CreateContent() as Cell ?? new ViewCell();
+			cell.BindingContext = item;
+			cell.Parent = this;
+			return cell;
+		}
+
+		void RemoveCells(int index, int count)
+		{
+			foreach (var cell in m_cells.GetRange(index, count))
+				cell.Parent = null;
+			m_cells.RemoveRange(index, count);
+		}
+
+		void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			var oldCount = e.OldItems?.Count ?? 0;
+			switch (e.Action)
+			{
+				case NotifyCollectionChangedAction.Add when e.NewStartingIndex >= 0:
+				case NotifyCollectionChangedAction.Replace when e.NewStartingIndex >= 0:
+					RemoveCells(e.NewStartingIndex, e.Action == NotifyCollectionChangedAction.Replace ? oldCount : 0);
+					m_cells.InsertRange(e.NewStartingIndex, e.NewItems.Cast<object>().Select(CreateCell).ToList());
+					break;
+				case NotifyCollectionChangedAction.Remove when e.OldStartingIndex >= 0:
+					RemoveCells(e.OldStartingIndex, oldCount);
+					break;
+				case NotifyCollectionChangedAction.Move when e.OldStartingIndex >= 0 && e.NewStartingIndex >= 0:
+					var moved = m_cells.GetRange(e.OldStartingIndex, oldCount);
+					m_cells.RemoveRange(e.OldStartingIndex, oldCount);
+					m_cells.InsertRange(e.NewStartingIndex, moved);
+					break;
+				default:
+					Reset();
+					break;
+			}
 		}
 	}
 
@@ -105,5 +167,11 @@ namespace Xamarin.Forms
 	/// <summary>Tells that the selected item changed.</summary>
 	public class SelectedItemChangedEventArgs : System.EventArgs
 	{
+		internal SelectedItemChangedEventArgs(object selectedItem)
+		{
+			SelectedItem = selectedItem;
+		}
+
+		public object SelectedItem { get; }
 	}
 }

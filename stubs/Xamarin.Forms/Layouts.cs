@@ -25,6 +25,7 @@ namespace Xamarin.Forms
 		internal Layout(IList<T> children)
 		{
 			Children = children;
+			Adopt(children);
 		}
 
 		public IList<T> Children { get; }
@@ -127,7 +128,7 @@ namespace Xamarin.Forms
 	/// <summary>Scrolls one view.</summary>
 	public class ScrollView : Layout
 	{
-		internal static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ScrollView));
+		internal static readonly BindableProperty ContentProperty = BindableProperty.CreateChild(nameof(Content), typeof(View), typeof(ScrollView));
 
 		public View Content
 		{
@@ -154,6 +155,8 @@ namespace Xamarin.Forms
 			set
 			{
 				SetValue(ControlTemplateProperty, value);
+				if (TemplateRoot != null)
+					TemplateRoot.Parent = null;
 				TemplateRoot = value?.CreateContent() as View;
 				if (TemplateRoot != null)
 					TemplateRoot.Parent = this;
@@ -166,7 +169,7 @@ namespace Xamarin.Forms
 	/// <summary>A view with one content view.</summary>
 	public class ContentView : TemplatedView
 	{
-		internal static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentView));
+		internal static readonly BindableProperty ContentProperty = BindableProperty.CreateChild(nameof(Content), typeof(View), typeof(ContentView));
 
 		public View Content
 		{

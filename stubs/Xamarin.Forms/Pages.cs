@@ -1,5 +1,6 @@
-// Stand-in for Xamarin.Forms: pages and navigation.
+// Stand-in for Xamarin.Forms: pages, navigation, dialogs and the back button.
 using System.Collections.ObjectModel;
+using Xamarin.Forms.StandIn;
 
 namespace Xamarin.Forms
 {
@@ -9,16 +10,16 @@ namespace Xamarin.Forms
 		IReadOnlyList<Page> NavigationStack { get; }
 		IReadOnlyList<Page> ModalStack { get; }
 		void InsertPageBefore(Page page, Page before);
+		Task PushAsync(Page page);
 		Task<Page> PopAsync();
 		Task PushModalAsync(Page page);
 		Task<Page> PopModalAsync();
 	}
 
-	// The navigation of a NavigationPage (its stack) or of any other element (an empty stack); the modal stack is app-wide.
+	// The navigation of a NavigationPage (its stack) or of any other element (no stack); the modal stack is app-wide.
 	sealed class NavigationProxy : INavigation
 	{
-		static readonly List<Page> m_modalStack = new List<Page>();
-		readonly List<Page> m_stack = new List<Page>();
+		internal static readonly List<Page> Modals = new List<Page>();
 		readonly NavigationPage m_owner;
 
 		internal NavigationProxy(NavigationPage owner)
@@ -26,42 +27,46 @@ namespace Xamarin.Forms
 			m_owner = owner;
 		}
 
-		public IReadOnlyList<Page> NavigationStack => m_stack;
-		public IReadOnlyList<Page> ModalStack => m_modalStack;
+		// The top modal page, else the main page.
+		internal static Page Top => Modals.LastOrDefault() ?? Application.Current?.MainPage;
 
-		internal void Insert(int index, Page page)
-		{
-			page.Parent = m_owner;
-			page.Navigation = this;
-			m_stack.Insert(index, page);
-		}
+		public IReadOnlyList<Page> NavigationStack => m_owner?.Stack ?? new List<Page>();
+		public IReadOnlyList<Page> ModalStack => Modals.ToList();
 
 		public void InsertPageBefore(Page page, Page before)
 		{
-			Insert(m_stack.IndexOf(before), page);
+			m_owner.Insert(m_owner.Stack.IndexOf(before), page);
+		}
+
+		public Task PushAsync(Page page)
+		{
+			return m_owner.PushAsync(page);
 		}
 
 		public Task<Page> PopAsync()
 		{
-			if (m_stack.Count < 2)
-				return Task.FromResult<Page>(null);
-			var page = m_stack[m_stack.Count - 1];
-			m_stack.RemoveAt(m_stack.Count - 1);
-			return Task.FromResult(page);
+			return m_owner?.PopAsync() ?? Task.FromResult<Page>(null);
 		}
 
 		public Task PushModalAsync(Page page)
 		{
-			m_modalStack.Add(page);
+			var under = Top;
+			Modals.Add(page);
+			page.Parent = Application.Current;
+			under?.SendDisappearing();
+			page.SendAppearing();
 			return Task.CompletedTask;
 		}
 
 		public Task<Page> PopModalAsync()
 		{
-			if (m_modalStack.Count == 0)
+			var page = Modals.LastOrDefault();
+			if (page == null)
 				return Task.FromResult<Page>(null);
-			var page = m_modalStack[m_modalStack.Count - 1];
-			m_modalStack.RemoveAt(m_modalStack.Count - 1);
+			Modals.Remove(page);
+			page.SendDisappearing();
+			Top?.SendAppearing();
+			page.Parent = null;
 			return Task.FromResult(page);
 		}
 	}
@@ -71,6 +76,13 @@ namespace Xamarin.Forms
 	{
 		public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page));
 		internal static readonly BindableProperty IconProperty = BindableProperty.Create(nameof(Icon), typeof(FileImageSource), typeof(Page));
+
+		bool m_appeared;
+
+		public Page()
+		{
+			Adopt(ToolbarItems);
+		}
 
 		public string Title
 		{
@@ -86,21 +98,23 @@ namespace Xamarin.Forms
 
 		public IList<ToolbarItem> ToolbarItems { get; } = new ObservableCollection<ToolbarItem>();
 
+		/// <summary>Shows an alert; completes when the user dismisses it.</summary>
 		public Task DisplayAlert(string title, string message, string cancel)
 		{
-			return Task.CompletedTask;
+			return Host.Open(new Dialog(title, message, cancel, new[] { cancel }, false));
 		}
 
 		/// <summary>Asks a question; true when the user pressed <paramref name="accept"/>.</summary>
-		public Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
+		public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
 		{
-			return Task.FromResult(false);
+			return await Host.Open(new Dialog(title, message, cancel, new[] { accept, cancel }, false)) == accept;
 		}
 
-		/// <summary>Offers a choice; gives the text of the button pressed.</summary>
+		/// <summary>Offers a choice; gives the text of the button pressed (null when dismissed).</summary>
 		public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
 		{
-			return Task.FromResult(cancel);
+			var all = buttons.Concat(new[] { destruction, cancel }).Where(b => b != null).ToArray();
+			return Host.Open(new Dialog(title, null, cancel, all, true));
 		}
 
 		protected virtual void OnAppearing()
@@ -116,6 +130,35 @@ namespace Xamarin.Forms
 		{
 			return false;
 		}
+
+		internal bool SendBackButtonPressed()
+		{
+			return OnBackButtonPressed();
+		}
+
+		internal bool HasAppeared => m_appeared;
+
+		// The page shown inside this one (a navigation page's current page, a master-detail page's detail).
+		internal virtual Page ShownChild => null;
+
+		internal void SendAppearing()
+		{
+			if (m_appeared)
+				return;
+			m_appeared = true;
+			OnAppearing();
+			Host.OnPageAppeared(this);
+			ShownChild?.SendAppearing();
+		}
+
+		internal void SendDisappearing()
+		{
+			if (!m_appeared)
+				return;
+			m_appeared = false;
+			OnDisappearing();
+			ShownChild?.SendDisappearing();
+		}
 	}
 
 	/// <summary>A page whose look can come from a template.</summary>
@@ -126,7 +169,7 @@ namespace Xamarin.Forms
 	/// <summary>A page with one content view.</summary>
 	public class ContentPage : TemplatedPage
 	{
-		internal static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage));
+		internal static readonly BindableProperty ContentProperty = BindableProperty.CreateChild(nameof(Content), typeof(View), typeof(ContentPage));
 
 		public View Content
 		{
@@ -141,58 +184,103 @@ namespace Xamarin.Forms
 		public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage));
 		public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage));
 
-		readonly NavigationProxy m_navigation;
+		internal readonly List<Page> Stack = new List<Page>();
 
 		public NavigationPage(Page root)
 		{
-			Navigation = m_navigation = new NavigationProxy(this);
-			m_navigation.Insert(0, root);
+			Proxy = new NavigationProxy(this);
+			Insert(0, root);
+		}
+
+		internal NavigationProxy Proxy { get; }
+
+		/// <summary>The page on top of the stack.</summary>
+		public Page CurrentPage => Stack.LastOrDefault();
+
+		internal override Page ShownChild => CurrentPage;
+
+		internal void Insert(int index, Page page)
+		{
+			Stack.Insert(index, page);
+			page.Parent = this;
 		}
 
 		public Task PushAsync(Page page)
 		{
-			m_navigation.Insert(m_navigation.NavigationStack.Count, page);
+			var old = CurrentPage;
+			Insert(Stack.Count, page);
+			if (HasAppeared)
+			{
+				old?.SendDisappearing();
+				page.SendAppearing();
+			}
 			return Task.CompletedTask;
+		}
+
+		public Task<Page> PopAsync()
+		{
+			if (Stack.Count < 2)
+				return Task.FromResult<Page>(null);
+			var page = CurrentPage;
+			Stack.Remove(page);
+			if (HasAppeared)
+			{
+				page.SendDisappearing();
+				CurrentPage.SendAppearing();
+			}
+			page.Parent = null;
+			return Task.FromResult(page);
+		}
+
+		/// <summary>The current page handles the back button, else the stack pops.</summary>
+		protected override bool OnBackButtonPressed()
+		{
+			if (CurrentPage.SendBackButtonPressed())
+				return true;
+			if (Stack.Count < 2)
+				return base.OnBackButtonPressed();
+			PopAsync();
+			return true;
 		}
 	}
 
 	/// <summary>A page with a side menu (master) and a detail page.</summary>
 	public class MasterDetailPage : Page
 	{
-		Page m_master;
-		Page m_detail;
-		bool m_isPresented;
+		internal static readonly BindableProperty MasterProperty = BindableProperty.CreateChild(nameof(Master), typeof(Page), typeof(MasterDetailPage));
+		internal static readonly BindableProperty DetailProperty = BindableProperty.CreateChild(nameof(Detail), typeof(Page), typeof(MasterDetailPage));
+		internal static readonly BindableProperty IsPresentedProperty = BindableProperty.Create(nameof(IsPresented), typeof(bool), typeof(MasterDetailPage));
 
 		public Page Master
 		{
-			get => m_master;
-			set
-			{
-				m_master = value;
-				value.Parent = this;
-				OnPropertyChanged(nameof(Master));
-			}
+			get => (Page)GetValue(MasterProperty);
+			set => SetValue(MasterProperty, value);
 		}
 
 		public Page Detail
 		{
-			get => m_detail;
-			set
-			{
-				m_detail = value;
-				value.Parent = this;
-				OnPropertyChanged(nameof(Detail));
-			}
+			get => (Page)GetValue(DetailProperty);
+			set => SetValue(DetailProperty, value);
 		}
 
+		/// <summary>Whether the master (the side menu) is shown.</summary>
 		public bool IsPresented
 		{
-			get => m_isPresented;
-			set
+			get => (bool)GetValue(IsPresentedProperty);
+			set => SetValue(IsPresentedProperty, value);
+		}
+
+		internal override Page ShownChild => Detail;
+
+		/// <summary>An open menu closes, else the detail handles the back button.</summary>
+		protected override bool OnBackButtonPressed()
+		{
+			if (IsPresented)
 			{
-				m_isPresented = value;
-				OnPropertyChanged(nameof(IsPresented));
+				IsPresented = false;
+				return true;
 			}
+			return Detail?.SendBackButtonPressed() == true || base.OnBackButtonPressed();
 		}
 	}
 }

@@ -33,6 +33,18 @@ namespace Xamarin.Forms
 		{
 			ImplicitStyles.Add(style);
 		}
+
+		// The style of exactly this type, else of the nearest base type whose style applies to derived types.
+		internal Style ImplicitStyle(Type type)
+		{
+			for (var target = type; target != null; target = target.BaseType)
+			{
+				var style = ImplicitStyles.LastOrDefault(s => s.TargetType == target && (target == type || s.ApplyToDerivedTypes));
+				if (style != null)
+					return style;
+			}
+			return null;
+		}
 	}
 
 	/// <summary>The visual state groups of an element.</summary>

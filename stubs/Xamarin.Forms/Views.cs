@@ -89,6 +89,15 @@ namespace Xamarin.Forms
 			get => (string)GetValue(TextProperty);
 			set => SetValue(TextProperty, value);
 		}
+
+		public ICommand Command
+		{
+			get => (ICommand)GetValue(CommandProperty);
+			set => SetValue(CommandProperty, value);
+		}
+
+		// Enabled, and its command (if any) can execute.
+		internal bool CanPress => IsEnabled && (Command?.CanExecute(null) ?? true);
 	}
 
 	/// <summary>Shows an image.</summary>
@@ -120,6 +129,12 @@ namespace Xamarin.Forms
 	{
 		public static readonly BindableProperty IsToggledProperty = BindableProperty.Create("IsToggled", typeof(bool), typeof(Switch), false, BindingMode.TwoWay);
 		public static readonly BindableProperty OnColorProperty = BindableProperty.Create("OnColor", typeof(Color), typeof(Switch));
+
+		public bool IsToggled
+		{
+			get => (bool)GetValue(IsToggledProperty);
+			set => SetValue(IsToggledProperty, value);
+		}
 	}
 
 	/// <summary>A slider.</summary>
