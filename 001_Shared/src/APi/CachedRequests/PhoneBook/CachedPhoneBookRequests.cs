@@ -73,7 +73,7 @@ namespace Shared.Api.CachedRequests.PhoneBook
 		public void Save(Stream target)
 		{
 			var json = new JsonArray(
-				m_categories.Select(c => c.Json));
+				m_categories.Select(c => new JsonPhoneBookCacheEntry(new JsonObject()) { Category = c, Entries = m_entriesByCategory.GetOptional((string)c.Id) }.Json));
 
 			target.SaveJson(json);
 		}

@@ -112,7 +112,7 @@ namespace Shared.Api.CachedRequests.Configuration
 
 				// Performing request
 
-				var setConfigurationResponse = (SessionResponse<bool>)await ConfigurationRequests.RequestSetConfiguration(session, pendingRequest.Id.Value, pendingRequest.Autoswitch.Value).ToAwaitable(cancellationToken);
+				var setConfigurationResponse = (SessionResponse<bool>)await ConfigurationRequests.RequestSetConfiguration(session, pendingRequest.Id.Value, pendingRequest.Autoswitch.ToNullable()).ToAwaitable(cancellationToken);
 				successful = setConfigurationResponse.Successful;
 				result &= setConfigurationResponse.Result;
 
