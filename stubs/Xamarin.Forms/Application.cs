@@ -12,13 +12,16 @@ namespace Xamarin.Forms
 		internal static readonly BindableProperty MainPageProperty = BindableProperty.CreateChild(nameof(MainPage), typeof(Page), typeof(Application));
 
 		bool m_sleeping;
+		readonly string m_folder = Host.DataFolder;
 
-		/// <summary>Makes this the current application; loads <see cref="Properties"/> from the host's data folder.</summary>
+		/// <summary>Makes this the current application (an earlier one's dialogs are dismissed); loads <see cref="Properties"/> from the host's data folder.</summary>
 		public Application()
 		{
 			Current = this;
 			NavigationProxy.Modals.Clear();
-			var file = Host.DataFolder == null ? null : Path.Combine(Host.DataFolder, PropertiesFile);
+			foreach (var dialog in Host.Dialogs)
+				dialog.Answer(null);
+			var file = m_folder == null ? null : Path.Combine(m_folder, PropertiesFile);
 			if (file != null && File.Exists(file))
 				foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)))
 					Properties[pair.Key] = pair.Value;
@@ -50,11 +53,11 @@ namespace Xamarin.Forms
 		/// <summary>Writes <see cref="Properties"/> to the host's data folder.</summary>
 		public Task SavePropertiesAsync()
 		{
-			if (Host.DataFolder != null)
+			if (m_folder != null)
 			{
-				Directory.CreateDirectory(Host.DataFolder);
+				Directory.CreateDirectory(m_folder);
 				var values = Properties.ToDictionary(p => p.Key, p => p.Value as string ?? p.Value?.ToString());
-				File.WriteAllText(Path.Combine(Host.DataFolder, PropertiesFile), JsonSerializer.Serialize(values));
+				File.WriteAllText(Path.Combine(m_folder, PropertiesFile), JsonSerializer.Serialize(values));
 			}
 			return Task.CompletedTask;
 		}

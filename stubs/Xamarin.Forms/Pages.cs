@@ -101,20 +101,29 @@ namespace Xamarin.Forms
 		/// <summary>Shows an alert; completes when the user dismisses it.</summary>
 		public Task DisplayAlert(string title, string message, string cancel)
 		{
-			return Host.Open(new Dialog(title, message, cancel, new[] { cancel }, false));
+			return Open(new Dialog(title, message, cancel, new[] { cancel }, false));
 		}
 
 		/// <summary>Asks a question; true when the user pressed <paramref name="accept"/>.</summary>
 		public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
 		{
-			return await Host.Open(new Dialog(title, message, cancel, new[] { accept, cancel }, false)) == accept;
+			return await Open(new Dialog(title, message, cancel, new[] { accept, cancel }, false)) == accept;
 		}
 
 		/// <summary>Offers a choice; gives the text of the button pressed (null when dismissed).</summary>
 		public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
 		{
 			var all = buttons.Concat(new[] { destruction, cancel }).Where(b => b != null).ToArray();
-			return Host.Open(new Dialog(title, null, cancel, all, true));
+			return Open(new Dialog(title, null, cancel, all, true));
+		}
+
+		// A page of an application that is no longer the current one (a stopped phone's) shows no dialog: it is dismissed at once.
+		Task<string> Open(Dialog dialog)
+		{
+			Element root = this;
+			while (root.Parent != null)
+				root = root.Parent;
+			return root is Application application && application != Application.Current ? Task.FromResult<string>(null) : Host.Open(dialog);
 		}
 
 		protected virtual void OnAppearing()

@@ -34,7 +34,7 @@ namespace FmcApp.Pages
 						noPbxFoundLabel,
 						new Label { Text = Translations.GeneralIPAddress, Style = Shared.Views.StyleManager.HeaderLabelStyle }, hostEntry,
 						new Label { Text = Translations.GeneralPort, Style = Shared.Views.StyleManager.HeaderLabelStyle }, portEntry,
-						new StackLayout { Spacing = 20, Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End, Children = { activityIndicator, connectionButton } }
+						new StackLayout { Spacing = 20, Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End, Children = { activityIndicator, reloadPbxButton, connectionButton } }
 					},
 				}
 			};
