@@ -52,7 +52,7 @@ namespace Shared
             }
             string normalized_number = CallNumber.Normalize(number);
 
-            Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + URLEncoder.Encode(number, "UTF-8"));
+            Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + URLEncoder.Encode(normalized_number, "UTF-8"));
             Intent intent = IntentChooser.CreateFilteredIntent(new Intent(Intent.ActionCall, uri), PackageManager, info => !m_ignoredDialPackageNames.Contains(info.PackageName));
             if (intent != null)
             {

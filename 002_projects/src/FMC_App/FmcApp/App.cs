@@ -74,7 +74,7 @@ namespace FmcApp
         {
             get
             {
-                return Translations.AppInfoAppVersion;
+                return Translations.AppInfoAppVersion.Split(new[] { "{0}" }, StringSplitOptions.None)[0].Trim();
             }
         }
 

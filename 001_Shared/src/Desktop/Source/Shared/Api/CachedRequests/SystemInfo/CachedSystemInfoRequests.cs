@@ -52,6 +52,7 @@ namespace Shared.Api.CachedRequests.SystemInfo
                                         .Cast<JsonObject>()
                                         .Map(v => new JsonSystemInfo(v))
                                         .OrDefault(result.m_info);
+            FirmwareChecker.SetVersion((string) result.m_info.Version);
             return result;
         }
     }
