@@ -148,7 +148,7 @@ namespace FmcApp.Tests
 
 			ChangeSettings(session, "type 2 01711234567");
 			session.Do("tap 2");
-			Assert.Contains("calling tel:%2B49301234%2C4711*%2C0309999 (+49301234,4711*,0309999)", session.Do("pick 0309999"));
+			Assert.Contains("calling tel:%2B49301234%2C4711*%2C%2B49309999 (+49301234,4711*,+49309999)", session.Do("pick +49 30 9999"));
 			session.Do("back");
 
 			ChangeSettings(session, "tap 3");
