@@ -24,7 +24,7 @@ namespace FmcApp.Tests
 			session.Do("type 1 alice");
 			session.Do("type 2 secret1");
 			session.Do("tap 4");
-			var main = session.WaitFor("User:alice");
+			var main = session.WaitFor("User: alice");
 			Assert.Contains("Call Forwarding: disabled", main);
 			var properties = Path.Combine(session.DataFolder, "properties.json");
 			Assert.True(SpinWait.SpinUntil(() => File.Exists(properties) && File.ReadAllText(properties).Contains(session.Pbx.CertificateHash), 5000), "certificate pinned");

@@ -14,7 +14,7 @@ namespace FmcApp.Tests
 		static string LogIn(PhoneSession session, string user = "alice", string password = "secret1")
 		{
 			session.LogIn(user, password);
-			return session.Until(s => s.Contains("User:" + user) && !s.Contains("Synchronizing"), "main page");
+			return session.Until(s => s.Contains("User: " + user) && !s.Contains("Synchronizing"), "main page");
 		}
 
 		static PbxSettings Settings(PhoneSession session, string user = "alice")

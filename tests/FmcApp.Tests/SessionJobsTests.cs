@@ -56,7 +56,7 @@ namespace FmcApp.Tests
 			using var session = PhoneSession.Start(locale: "de-DE");
 			Assert.Contains("Willkommen bei ICS Mobile", session.Screen);
 			var main = LogIn(session);
-			Assert.Contains("Benutzer:alice\n[1] button: System\n[2] button: Telefonbuch\nRufumleitung: deaktiviert\nParallelruf: deaktiviert", main);
+			Assert.Contains("Benutzer: alice\n[1] button: System\n[2] button: Telefonbuch\nRufumleitung: deaktiviert\nParallelruf: deaktiviert", main);
 			Assert.Equal(new[] { "Einstellungen", "Synchronisieren", "Abmelden", "App reset", "Info" },
 				Regex.Matches(session.Do("menu"), @"row: (.*)").Select(m => m.Groups[1].Value));
 			Assert.Contains("== Info == [font OpenSans-Regular.ttf]\nVersion\n1.0\nLizenz", session.Do("tap 5"));
@@ -98,7 +98,7 @@ namespace FmcApp.Tests
 			Keys(session, "0301");
 			Assert.Contains(CallThrough("0301"), session.Do("tap 13"));
 			Assert.Contains("[1] toolbar: cancel_icon", session.Do("back"));
-			Assert.Contains("User:alice", session.Do("back"));
+			Assert.Contains("User: alice", session.Do("back"));
 		}
 
 		[Fact]
@@ -129,7 +129,7 @@ namespace FmcApp.Tests
 			try
 			{
 				Assert.True(phone.WaitFor("!! permission: allow TAPI Mobile to CALL_PHONE?", 15000));
-				Assert.Contains("User:alice", phone.Screen);
+				Assert.Contains("User: alice", phone.Screen);
 			}
 			finally
 			{
@@ -158,7 +158,7 @@ namespace FmcApp.Tests
 			Assert.DoesNotContain("Password", Properties(session));
 			session.Do("menu");
 			Assert.Contains("!! alert: Warning: Do you want to logout? [OK] [Cancel]", session.Do("tap 3"));
-			Assert.Contains("User:alice", session.Do("answer Cancel"));
+			Assert.Contains("User: alice", session.Do("answer Cancel"));
 			session.Do("menu");
 			session.Do("tap 3");
 			Assert.Contains("[2] entry: (empty)\nSave Credentials\n[3] switch: off", session.Do("answer OK"));
@@ -168,7 +168,7 @@ namespace FmcApp.Tests
 			Synchronized(session);
 			session.Do("menu");
 			Assert.Contains("!! alert: Warning: Resetting TAPI Mobile will delete any authentication data and settings. [OK] [Cancel]", session.Do("tap 4"));
-			Assert.Contains("User:alice", session.Do("answer Cancel"));
+			Assert.Contains("User: alice", session.Do("answer Cancel"));
 			session.Do("menu");
 			session.Do("tap 4");
 			Assert.Contains("Welcome to TAPI Mobile", session.Do("answer OK"));
@@ -185,7 +185,7 @@ namespace FmcApp.Tests
 			session.Do("menu");
 			var info = session.Do("tap 5");
 			Assert.Contains($"== Info == [font OpenSans-Regular.ttf]\nVersion\n{DeviceState.OwnApp.VersionName}\nLicense", info);
-			Assert.Contains("User:alice", session.Do("back"));
+			Assert.Contains("User: alice", session.Do("back"));
 		}
 
 		[Fact]
@@ -222,7 +222,7 @@ namespace FmcApp.Tests
 			SetUpCallThrough(session);
 
 			var restarted = session.Restart();
-			Assert.Contains("User:alice", restarted);
+			Assert.Contains("User: alice", restarted);
 			Assert.Contains("Parallel Call: enabled, 01701234567", restarted);
 			Assert.DoesNotContain("!!", restarted);
 
