@@ -51,6 +51,28 @@ namespace Xamarin.Forms
 			get => (bool)GetValue(IsEnabledProperty);
 			set => SetValue(IsEnabledProperty, value);
 		}
+
+		/// <summary>The place its layout gave it.</summary>
+		public Rectangle Bounds { get; private set; }
+
+		/// <summary>Places the element; a layout then places its children, relative to itself.</summary>
+		public void Layout(Rectangle bounds)
+		{
+			Bounds = bounds;
+			(this as Layout)?.LayoutChildren(0, 0, bounds.Width, bounds.Height);
+		}
+
+		/// <summary>The size it asks for within the constraints.</summary>
+		public SizeRequest Measure(double widthConstraint, double heightConstraint)
+		{
+			return OnMeasure(widthConstraint, heightConstraint);
+		}
+
+		/// <summary>A view asks for its requested size: nothing is drawn to measure.</summary>
+		protected virtual SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
+		{
+			return new SizeRequest(new Size(WidthRequest, HeightRequest));
+		}
 	}
 
 	/// <summary>A visual element placed by a layout.</summary>

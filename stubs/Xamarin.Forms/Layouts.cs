@@ -13,6 +13,16 @@ namespace Xamarin.Forms
 			get => (Thickness)GetValue(PaddingProperty);
 			set => SetValue(PaddingProperty, value);
 		}
+
+		/// <summary>Places the children in the given area; only a layout that places its own children overrides it.</summary>
+		protected internal virtual void LayoutChildren(double x, double y, double width, double height)
+		{
+		}
+
+		public static void LayoutChildIntoBoundingRegion(VisualElement child, Rectangle region)
+		{
+			child.Layout(region);
+		}
 	}
 
 	/// <summary>A layout with a list of children.</summary>

@@ -65,8 +65,36 @@ namespace Xamarin.Forms
 			Height = height;
 		}
 
-		internal double Width { get; }
-		internal double Height { get; }
+		public double Width { get; }
+		public double Height { get; }
+	}
+
+	/// <summary>The size a view asks for.</summary>
+	public struct SizeRequest
+	{
+		public SizeRequest(Size request)
+		{
+			Request = request;
+		}
+
+		public Size Request { get; }
+	}
+
+	/// <summary>A view's place in its parent.</summary>
+	public struct Rectangle
+	{
+		public Rectangle(double x, double y, double width, double height)
+		{
+			X = x;
+			Y = y;
+			Width = width;
+			Height = height;
+		}
+
+		public double X { get; }
+		public double Y { get; }
+		public double Width { get; }
+		public double Height { get; }
 	}
 
 	public enum GridUnitType
