@@ -11,8 +11,7 @@ namespace Android.App
 	public enum Result
 	{
 		Canceled = 0,
-		Ok = -1,
-		FirstUser = 1
+		Ok = -1
 	}
 
 	/// <summary>One screen of an app; the phone drives its lifecycle (<see cref="ActivityHost"/>).</summary>
@@ -24,7 +23,7 @@ namespace Android.App
 
 		public void RequestPermissions(string[] permissions, int requestCode)
 		{
-			DeviceState.RequestPermissions(this, permissions, requestCode);
+			DeviceState.RequestPermissions(permissions);
 		}
 
 		public void StartActivityForResult(Intent intent, int requestCode)
@@ -49,10 +48,6 @@ namespace Android.App
 		}
 
 		protected virtual void OnPause()
-		{
-		}
-
-		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
 		{
 		}
 

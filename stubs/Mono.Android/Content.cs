@@ -43,8 +43,7 @@ namespace Android.Content
 	[Flags]
 	public enum ActivityFlags
 	{
-		GrantReadUriPermission = 1,
-		NewTask = 0x10000000
+		GrantReadUriPermission = 1
 	}
 
 	/// <summary>A request to another activity: an action on some data, with extras.</summary>
@@ -59,7 +58,6 @@ namespace Android.Content
 		public const string CategoryDefault = "android.intent.category.DEFAULT";
 		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 		public const string ExtraIntent = "android.intent.extra.INTENT";
-		public const string ExtraTitle = "android.intent.extra.TITLE";
 		public const string ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
 
 		readonly Dictionary<string, object> m_extras = new Dictionary<string, object>();
@@ -147,11 +145,6 @@ namespace Android.Content
 			return m_extras.TryGetValue(name, out var value) ? value as IParcelable[] : null;
 		}
 
-		public string GetStringExtra(string name)
-		{
-			return m_extras.TryGetValue(name, out var value) ? value as string : null;
-		}
-
 		public Java.Lang.Object Clone()
 		{
 			var clone = new Intent(Action, Data) { Package = Package, ClassName = ClassName, Flags = Flags };
@@ -164,10 +157,7 @@ namespace Android.Content
 		/// <summary>An intent that lets the user choose which app serves <paramref name="target"/>.</summary>
 		public static Intent CreateChooser(Intent target, string title)
 		{
-			var chooser = new Intent(ActionChooser).PutExtra(ExtraIntent, target);
-			if (title != null)
-				chooser.PutExtra(ExtraTitle, title);
-			return chooser;
+			return new Intent(ActionChooser).PutExtra(ExtraIntent, target);
 		}
 
 		public override string ToString()
@@ -231,10 +221,7 @@ namespace Android.Content.PM
 
 	public enum LaunchMode
 	{
-		Multiple,
-		SingleTop,
-		SingleTask,
-		SingleInstance
+		SingleTop = 1
 	}
 
 	[Flags]

@@ -41,13 +41,11 @@ namespace Xamarin.Forms.Platform.Android
 	/// <summary>The element a renderer shows has changed.</summary>
 	public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
 	{
-		public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+		public ElementChangedEventArgs(TElement newElement)
 		{
-			OldElement = oldElement;
 			NewElement = newElement;
 		}
 
-		public TElement OldElement { get; }
 		public TElement NewElement { get; }
 	}
 
@@ -73,7 +71,7 @@ namespace Xamarin.Forms.Platform.Android
 			Element = (TView)element;
 			if (Element != null)
 				Element.PropertyChanged += ElementPropertyChanged;
-			OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+			OnElementChanged(new ElementChangedEventArgs<TView>(Element));
 		}
 
 		void ElementPropertyChanged(object sender, PropertyChangedEventArgs e) => OnElementPropertyChanged(sender, e);

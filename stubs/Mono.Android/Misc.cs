@@ -10,14 +10,13 @@ namespace Android
 		public sealed class Permission
 		{
 			public const string CallPhone = "android.permission.CALL_PHONE";
-			public const string ReadContacts = "android.permission.READ_CONTACTS";
 		}
 	}
 }
 
 namespace Android.Runtime
 {
-	/// <summary>Keeps a member from being linked away.</summary>
+	/// <summary>Keeps a member from being linked away; here it only gives a type to the namespace that three files of the app import.</summary>
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class PreserveAttribute : Attribute
 	{
@@ -81,11 +80,15 @@ namespace Android.Media
 
 		public MediaPlayer()
 		{
-			m_state.Player = this;
 			DeviceState.Players.Add(m_state);
 		}
 
-		public event EventHandler Completion;
+		/// <summary>Playback never reaches its end here: nothing plays.</summary>
+		public event EventHandler Completion
+		{
+			add { }
+			remove { }
+		}
 
 		public bool IsPlaying => m_state.Playing;
 
@@ -131,12 +134,6 @@ namespace Android.Media
 		{
 			m_state.Playing = m_state.Prepared = false;
 			m_state.DataSource = null;
-		}
-
-		internal void Complete()
-		{
-			m_state.Playing = false;
-			Completion?.Invoke(this, EventArgs.Empty);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -52,9 +52,7 @@ namespace Android.StandIn
 	/// <summary>A permission prompt the app asked for.</summary>
 	public sealed class PermissionRequest
 	{
-		public Activity Activity { get; internal set; }
 		public string[] Permissions { get; internal set; }
-		public int RequestCode { get; internal set; }
 	}
 
 	/// <summary>An activity waiting for the result of an activity it started (the contact picker).</summary>
@@ -71,10 +69,6 @@ namespace Android.StandIn
 		public Android.Net.Uri DataSource { get; internal set; }
 		public bool Prepared { get; internal set; }
 		public bool Playing { get; internal set; }
-		internal global::Android.Media.MediaPlayer Player { get; set; }
-
-		/// <summary>Playback reaches the end.</summary>
-		public void Complete() => Player.Complete();
 	}
 
 	/// <summary>What the phone holds and what the app asked of it. Calls into the app run on its main thread.</summary>
@@ -101,7 +95,6 @@ namespace Android.StandIn
 		/// <summary>Contacts-provider rows: URI → phone number.</summary>
 		public static Dictionary<string, string> Contacts { get; } = new Dictionary<string, string>();
 		public static List<PlayerState> Players { get; } = new List<PlayerState>();
-		public static List<WebView> WebViews { get; } = new List<WebView>();
 
 		/// <summary>A phone with a dialer (the default for calls), a VoIP dialer, the contacts app and a music player; nothing granted or started.</summary>
 		public static void Reset()
@@ -112,7 +105,6 @@ namespace Android.StandIn
 			Started.Clear();
 			Contacts.Clear();
 			Players.Clear();
-			WebViews.Clear();
 			PermissionRequest = null;
 			ResultRequest = null;
 			OwnApp = null;
@@ -133,14 +125,13 @@ namespace Android.StandIn
 		/// <summary>The app with <paramref name="packageName"/>, or null.</summary>
 		public static InstalledApp FindApp(string packageName) => Apps.FirstOrDefault(a => a.PackageName == packageName);
 
-		/// <summary>The user answers the open permission prompt; the activity gets <c>OnRequestPermissionsResult</c>.</summary>
+		/// <summary>The user answers the open permission prompt.</summary>
 		public static void AnswerPermissionRequest(bool grant)
 		{
 			var request = PermissionRequest ?? throw new InvalidOperationException("no permission prompt is open");
 			PermissionRequest = null;
 			if (grant)
 				GrantedPermissions.UnionWith(request.Permissions.Where(p => OwnApp?.Permissions.Contains(p) == true));
-			MainThread.Invoke(() => request.Activity.OnRequestPermissionsResult(request.RequestCode, request.Permissions, request.Permissions.Select(request.Activity.CheckSelfPermission).ToArray()));
 		}
 
 		/// <summary>The activity started for a result ends: the waiting activity gets <c>OnActivityResult</c>.</summary>
@@ -180,16 +171,11 @@ namespace Android.StandIn
 			ResultRequest = new ResultRequest { Activity = activity, Intent = intent, RequestCode = requestCode };
 		}
 
-		// Permissions the manifest doesn't declare are denied at once; all granted: answered at once; else a prompt opens.
-		internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+		// A prompt opens for the permissions that the manifest declares and that are not granted yet; the others are denied at once.
+		internal static void RequestPermissions(string[] permissions)
 		{
-			var request = new PermissionRequest { Activity = activity, Permissions = permissions, RequestCode = requestCode };
 			if (permissions.Any(p => OwnApp?.Permissions.Contains(p) == true && !GrantedPermissions.Contains(p)))
-			{
-				PermissionRequest = request;
-				return;
-			}
-			MainThread.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(activity.CheckSelfPermission).ToArray()));
+				PermissionRequest = new PermissionRequest { Permissions = permissions };
 		}
 	}
 

@@ -84,14 +84,9 @@ namespace Android.Widget
 
 namespace Android.Webkit
 {
-	/// <summary>Shows web pages; remembers the URL it was told to load (listed in <see cref="DeviceState.WebViews"/>).</summary>
+	/// <summary>Shows web pages; remembers the URL it was told to load.</summary>
 	public class WebView : global::Android.Views.ViewGroup
 	{
-		public WebView()
-		{
-			DeviceState.WebViews.Add(this);
-		}
-
 		public WebSettings Settings { get; } = new WebSettings();
 		public string Url { get; private set; }
 

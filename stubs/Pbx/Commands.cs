@@ -75,7 +75,8 @@ namespace Pbx
 						.Select(x => Message(x.m, x.b))));
 				case "app_get_msg":
 					var file = FindMessage(state, Get("boxId"), Get("msgId"));
-					return file == null ? null : IsFax(state, file) ? new PbxReply(BlankPdf(), "application/pdf") : new PbxReply(SilentWav(), "audio/wav");
+					var fileBox = file == null ? null : state.Boxes.FirstOrDefault(b => b.Id == file.BoxId);
+					return fileBox == null ? null : new PbxReply(MessageFile(file, fileBox), fileBox.Fax ? "application/pdf" : "audio/wav");
 				case "app_konfig_get":
 					return query.ContainsKey("autoswitch")
 						? Json(new JsonObject { ["autoswitch"] = state.Autoswitch })
@@ -199,9 +200,9 @@ namespace Pbx
 			["id"] = m.Id, ["boxid"] = m.BoxId, ["msgtype"] = box.Fax ? 2 : 1,
 			["extname"] = m.CallerName, ["extrufnr"] = m.CallerNumber, ["intrufnr"] = box.Number, ["amtname"] = m.LineName,
 			["msgdate"] = Text(m.Date, "dd.MM.yy"), ["msgtime"] = Text(m.Date, "HH:mm:ss"), ["msglengh"] = m.Length,
-			["msgFaxResult"] = box.Fax ? "OK" : "", ["msgFaxJobState"] = box.Fax ? 4 : 0, ["msgFaxSendPages"] = box.Fax ? m.Length : "0",
+			["msgFaxResult"] = m.FaxResult, ["msgFaxJobState"] = m.FaxJobState, ["msgFaxSendPages"] = box.Fax ? m.Length : "0",
 			["msgarchived"] = Flag(m.Archived), ["msgdatelong"] = (long)(m.Date - m_epoch).TotalSeconds, ["msgisoutgoing"] = Flag(m.Outgoing),
-			["msgdeleted"] = 0, ["msgfilelen"] = (box.Fax ? BlankPdf() : SilentWav()).Length.ToString(CultureInfo.InvariantCulture), ["isnewmsg"] = Flag(m.IsNew),
+			["msgdeleted"] = Flag(m.Deleted), ["msgfilelen"] = MessageFile(m, box).Length.ToString(CultureInfo.InvariantCulture), ["isnewmsg"] = Flag(m.IsNew),
 		};
 
 		private static bool SetConfiguration(PbxState state, string id, bool hasId, bool? autoswitch)
@@ -221,12 +222,14 @@ namespace Pbx
 
 		private static PbxMessage FindMessage(PbxState state, string boxId, string id) => state.Messages.FirstOrDefault(m => m.BoxId == boxId && m.Id == id);
 
-		private static bool IsFax(PbxState state, PbxMessage message) => state.Boxes.FirstOrDefault(b => b.Id == message.BoxId)?.Fax == true;
+		/// <summary>A fax's file has as many blank pages as its length says, a voicemail's is silence as long as its length (hh:mm:ss).</summary>
+		private static byte[] MessageFile(PbxMessage m, PbxBox box)
+			=> box.Fax ? BlankPdf(int.Parse(m.Length, CultureInfo.InvariantCulture)) : SilentWav((int)TimeSpan.Parse(m.Length, CultureInfo.InvariantCulture).TotalSeconds);
 
-		/// <summary>Half a second of silence: 8 kHz, 8 bit, mono PCM after the 44-byte header.</summary>
-		internal static byte[] SilentWav()
+		/// <summary>Silence of the given seconds: 8 kHz, 8 bit, mono PCM after the 44-byte header.</summary>
+		private static byte[] SilentWav(int seconds)
 		{
-			const int samples = 4000;
+			var samples = seconds * 8000;
 			var stream = new MemoryStream();
 			var writer = new BinaryWriter(stream);
 			writer.Write(Encoding.ASCII.GetBytes("RIFF"));
@@ -245,10 +248,12 @@ namespace Pbx
 			return stream.ToArray();
 		}
 
-		/// <summary>A blank one-page PDF (A4).</summary>
-		internal static byte[] BlankPdf()
+		/// <summary>A PDF of blank A4 pages.</summary>
+		private static byte[] BlankPdf(int pages)
 		{
-			var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>", "<</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]>>" };
+			var kids = string.Join(" ", Enumerable.Range(3, pages).Select(i => $"{i} 0 R"));
+			var objects = new[] { "<</Type/Catalog/Pages 2 0 R>>", $"<</Type/Pages/Kids[{kids}]/Count {pages}>>" }
+				.Concat(Enumerable.Repeat("<</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]>>", pages)).ToArray();
 			var pdf = new StringBuilder("%PDF-1.4\n");
 			var offsets = new List<int>();
 			for (var i = 0; i < objects.Length; i++)

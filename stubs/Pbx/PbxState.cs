@@ -162,6 +162,9 @@ namespace Pbx
 		public bool IsNew { get; set; }
 		public bool Archived { get; set; }
 		public bool Outgoing { get; set; }
+		public string FaxResult { get; set; }
+		public int FaxJobState { get; set; }
+		public bool Deleted { get; set; }
 	}
 
 	public sealed class PbxGroup

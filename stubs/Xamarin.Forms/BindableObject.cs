@@ -121,11 +121,6 @@ namespace Xamarin.Forms
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}
 
-		protected virtual void OnBindingContextChanged()
-		{
-			BindingContextChanged?.Invoke(this, System.EventArgs.Empty);
-		}
-
 		// Sets the value without writing back to a binding's source; true when the value changed.
 		internal bool SetLocal(BindableProperty property, object value)
 		{
@@ -175,7 +170,7 @@ namespace Xamarin.Forms
 				return;
 			foreach (var binding in m_bindings.Values.ToList())
 				binding.OnContextChanged();
-			OnBindingContextChanged();
+			BindingContextChanged?.Invoke(this, System.EventArgs.Empty);
 			PropagateContext();
 		}
 

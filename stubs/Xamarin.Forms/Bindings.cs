@@ -24,10 +24,9 @@ namespace Xamarin.Forms
 		public string StringFormat { get; set; }
 		internal abstract string PathText { get; }
 		internal abstract IValueConverter ValueConverter { get; }
-		internal abstract object Parameter { get; }
 	}
 
-	/// <summary>Binds a target property to a path on the binding context or on <see cref="Source"/>.</summary>
+	/// <summary>Binds a target property to a path on the binding context or on <see cref="Source"/>; no caller gives its converter a parameter.</summary>
 	public sealed class Binding : BindingBase
 	{
 		public Binding()
@@ -39,7 +38,6 @@ namespace Xamarin.Forms
 			Path = path;
 			Mode = mode;
 			Converter = converter;
-			ConverterParameter = converterParameter;
 			StringFormat = stringFormat;
 			Source = source;
 		}
@@ -47,10 +45,8 @@ namespace Xamarin.Forms
 		public string Path { get; set; }
 		public object Source { get; set; }
 		public IValueConverter Converter { get; set; }
-		internal object ConverterParameter { get; set; }
 		internal override string PathText => Path;
 		internal override IValueConverter ValueConverter => Converter;
-		internal override object Parameter => ConverterParameter;
 	}
 
 	/// <summary>Binds a property of a template's view to a path on the templated parent.</summary>
@@ -60,21 +56,17 @@ namespace Xamarin.Forms
 		{
 		}
 
-		public TemplateBinding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null, string stringFormat = null)
+		public TemplateBinding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null)
 		{
 			Path = path;
 			Mode = mode;
 			Converter = converter;
-			ConverterParameter = converterParameter;
-			StringFormat = stringFormat;
 		}
 
 		public string Path { get; set; }
 		public IValueConverter Converter { get; set; }
-		internal object ConverterParameter { get; set; }
 		internal override string PathText => Path;
 		internal override IValueConverter ValueConverter => Converter;
-		internal override object Parameter => ConverterParameter;
 	}
 
 	// A binding at work on one target property: follows its source along the path and writes back when two-way.
@@ -153,7 +145,7 @@ namespace Xamarin.Forms
 			else
 			{
 				if (m_binding.ValueConverter != null)
-					value = m_binding.ValueConverter.Convert(value, m_property.ReturnType, m_binding.Parameter, CultureInfo.CurrentCulture);
+					value = m_binding.ValueConverter.Convert(value, m_property.ReturnType, null, CultureInfo.CurrentCulture);
 				if (m_binding.StringFormat != null)
 					value = string.Format(m_binding.StringFormat, value);
 			}
@@ -166,7 +158,7 @@ namespace Xamarin.Forms
 				return;
 			var value = m_target.GetValue(m_property);
 			if (m_binding.ValueConverter != null)
-				value = m_binding.ValueConverter.ConvertBack(value, m_last.PropertyType, m_binding.Parameter, CultureInfo.CurrentCulture);
+				value = m_binding.ValueConverter.ConvertBack(value, m_last.PropertyType, null, CultureInfo.CurrentCulture);
 			var type = Nullable.GetUnderlyingType(m_last.PropertyType) ?? m_last.PropertyType;
 			try
 			{

@@ -11,9 +11,6 @@ namespace Xamarin.Forms.StandIn
 		/// <summary>The folder whose properties.json holds <see cref="Application.Properties"/>; set it before the app is created (null: not kept).</summary>
 		public static string DataFolder { get; set; }
 
-		/// <summary>Raised when the app opens an alert or an action sheet; answer it with <see cref="Dialog.Answer"/>.</summary>
-		public static event Action<Dialog> DialogOpened;
-
 		/// <summary>Raised on the main thread after a page's OnAppearing (a navigation or master-detail page, then the page it shows).</summary>
 		public static event Action<Page> PageAppeared;
 
@@ -169,7 +166,6 @@ namespace Xamarin.Forms.StandIn
 		{
 			lock (s_dialogs)
 				s_dialogs.Add(dialog);
-			DialogOpened?.Invoke(dialog);
 			return dialog.Result;
 		}
 

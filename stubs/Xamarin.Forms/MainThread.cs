@@ -9,9 +9,6 @@ namespace Xamarin.Forms.StandIn
 		static readonly BlockingCollection<Action> s_queue = new BlockingCollection<Action>();
 		static Thread s_thread;
 
-		/// <summary>Raised (on the main thread) with an exception that a posted action threw; without handlers it is written to standard error.</summary>
-		public static event Action<Exception> Failed;
-
 		public static bool IsRunning => s_thread != null;
 
 		/// <summary>True on the main thread.</summary>
@@ -67,19 +64,6 @@ namespace Xamarin.Forms.StandIn
 			});
 		}
 
-		/// <summary>Waits until <paramref name="condition"/> (checked on the main thread) holds; false after the timeout.</summary>
-		public static bool WaitUntil(Func<bool> condition, int timeoutMilliseconds = 5000)
-		{
-			var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-			while (!Invoke(condition))
-			{
-				if (DateTime.UtcNow > end)
-					return false;
-				Thread.Sleep(10);
-			}
-			return true;
-		}
-
 		static void Loop()
 		{
 			SynchronizationContext.SetSynchronizationContext(new Context());
@@ -91,10 +75,7 @@ namespace Xamarin.Forms.StandIn
 				}
 				catch (Exception e)
 				{
-					if (Failed != null)
-						Failed(e);
-					else
-						Console.Error.WriteLine(e);
+					Console.Error.WriteLine(e);
 				}
 			}
 		}

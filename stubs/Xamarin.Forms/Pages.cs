@@ -170,13 +170,8 @@ namespace Xamarin.Forms
 		}
 	}
 
-	/// <summary>A page whose look can come from a template.</summary>
-	public class TemplatedPage : Page
-	{
-	}
-
 	/// <summary>A page with one content view.</summary>
-	public class ContentPage : TemplatedPage
+	public class ContentPage : Page
 	{
 		internal static readonly BindableProperty ContentProperty = BindableProperty.CreateChild(nameof(Content), typeof(View), typeof(ContentPage));
 

@@ -12,7 +12,7 @@ namespace Shared.Data
 	/// </summary>
 	public static class Cipher
 	{
-		private static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("TAPI Mobile / FMC App settings"));
+		private static readonly byte[] key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("TAPI Mobile / FMC App settings"));
 
 		/// <summary>
 		/// A value to encrypt or decrypt and where the result goes.
@@ -72,7 +72,8 @@ namespace Shared.Data
 			{
 				aes.Key = key;
 				aes.GenerateIV();
-				var encrypted = aes.EncryptCbc(Encoding.UTF8.GetBytes(value), aes.IV);
+				var plain = Encoding.UTF8.GetBytes(value);
+				var encrypted = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
 				var result = new byte[aes.IV.Length + encrypted.Length];
 				aes.IV.CopyTo(result, 0);
 				encrypted.CopyTo(result, aes.IV.Length);
@@ -95,7 +96,8 @@ namespace Shared.Data
 					aes.Key = key;
 					var iv = new byte[16];
 					Array.Copy(data, iv, iv.Length);
-					return Encoding.UTF8.GetString(aes.DecryptCbc(new ReadOnlySpan<byte>(data, 16, data.Length - 16), iv));
+					aes.IV = iv;
+					return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16));
 				}
 			}
 			catch (FormatException)

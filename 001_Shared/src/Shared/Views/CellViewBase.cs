@@ -110,22 +110,5 @@ namespace Shared.Views
 			label.SetBinding(Label.FontSizeProperty, new TemplateBinding(stylePrefix + "FontSize", BindingMode.OneWay));
 			return label;
 		}
-
-		/// <summary>
-		/// Creates the title and subtitle of a template, one above the other.
-		/// </summary>
-		protected static StackLayout CreateTemplateTitle()
-		{
-			return new StackLayout
-			{
-				VerticalOptions = LayoutOptions.Center,
-				Spacing = 0,
-				Children =
-				{
-					CreateTemplateLabel(nameof(Title), nameof(Title)),
-					CreateTemplateLabel(nameof(Subtitle), nameof(Subtitle))
-				}
-			};
-		}
 	}
 }

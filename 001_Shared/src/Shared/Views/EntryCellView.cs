@@ -15,8 +15,14 @@ namespace Shared.Views
 		/// </summary>
 		public bool IsPassword
 		{
-			get => (bool)GetValue(IsPasswordProperty);
-			set => SetValue(IsPasswordProperty, value);
+			get
+			{
+				return (bool)GetValue(IsPasswordProperty);
+			}
+			set
+			{
+				SetValue(IsPasswordProperty, value);
+			}
 		}
 
 		/// <summary>
@@ -24,8 +30,14 @@ namespace Shared.Views
 		/// </summary>
 		public Keyboard Keyboard
 		{
-			get => (Keyboard)GetValue(KeyboardProperty);
-			set => SetValue(KeyboardProperty, value);
+			get
+			{
+				return (Keyboard)GetValue(KeyboardProperty);
+			}
+			set
+			{
+				SetValue(KeyboardProperty, value);
+			}
 		}
 
 		protected override ControlTemplate GetDefaultTemplate()

@@ -1,23 +1,9 @@
-using Xamarin.Forms;
-
 namespace Shared.Views
 {
 	/// <summary>
-	/// A <see cref="LabelCellView"/> with a slider below its title and value.
+	/// A <see cref="LabelCellView"/> with a slider; <see cref="StyleManager"/> styles it as one.
 	/// </summary>
 	public class SliderCellView : LabelCellView
 	{
-		protected override ControlTemplate GetDefaultTemplate()
-		{
-			return new ControlTemplate(typeof(SliderTemplate));
-		}
-
-		private class SliderTemplate : Template
-		{
-			public SliderTemplate()
-			{
-				Children.Add(new Slider(), 0, 2, 1, 2);
-			}
-		}
 	}
 }
