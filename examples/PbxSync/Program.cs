@@ -210,7 +210,7 @@ Actions (on|off may be 1|0):
 		}
 
 		// The activity that shows a fax: Xamarin.Forms on the Android stand-in, whose renderers follow the pages shown.
-		private sealed class Viewer : FormsAppCompatActivity
+		internal sealed class Viewer : FormsAppCompatActivity
 		{
 			public void Show(Page page)
 			{

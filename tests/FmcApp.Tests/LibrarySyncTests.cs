@@ -214,20 +214,10 @@ namespace FmcApp.Tests
 			Assert.Equal(files["501"], DeviceState.Players.Last().DataSource.ToString());
 
 			var view = new PDFWebView { Uri = files["601"] };
-			new Viewer().Show(new ContentPage { Content = view });
+			new PbxSync.Program.Viewer().Show(new ContentPage { Content = view });
 			var control = ((WebViewRenderer)Renderers.For(view)).Control;
 			Assert.Equal("file:///android_asset/pdfjs/web/viewer.html?file=file:///" + WebUtility.UrlEncode(files["601"]), control.Url);
 			Assert.True(control.Settings.AllowUniversalAccessFromFileURLs);
-		}
-
-		// An activity showing a page through Xamarin.Forms: the renderers follow the page.
-		private sealed class Viewer : FormsAppCompatActivity
-		{
-			public void Show(Page page)
-			{
-				Forms.Init(this, null, GetType().Assembly);
-				LoadApplication(new Xamarin.Forms.Application { MainPage = page });
-			}
 		}
 	}
 }

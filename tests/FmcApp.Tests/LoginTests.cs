@@ -13,6 +13,8 @@ namespace FmcApp.Tests
 		public void SearchConnectAndLoginReachTheMainPage()
 		{
 			using var session = PhoneSession.Start();
+			Assert.StartsWith("== TAPI Mobile == [font OpenSans-Regular.ttf]\nWelcome to TAPI Mobile", session.Screen);
+			Assert.Contains("[1] button: Accept", session.Screen);
 
 			session.Do("tap 1");
 			Assert.Contains("[1] entry: 127.0.0.1", session.WaitFor("button: Connect"));

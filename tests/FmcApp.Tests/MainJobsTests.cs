@@ -101,7 +101,7 @@ namespace FmcApp.Tests
 		[Fact]
 		public void SystemContactsAreOneSortedRowEachFilteredAsTypedWithDetailAndCallDialog()
 		{
-			using var session = PhoneSession.Start();
+			using var session = PhoneSession.Start(noDefaultDialer: true);
 			LogIn(session);
 			DeviceState.GrantedPermissions.Add(Android.Manifest.Permission.CallPhone);
 
@@ -122,8 +122,13 @@ namespace FmcApp.Tests
 			Assert.Contains("Tom Kramer (Private) [Fixed Network] [Mobile network] [Cancel]", session.Do("tap 6"));
 			Assert.Contains("!! alert: Warning: Connection failed [OK]", session.Do("answer Fixed Network"));
 			session.Do("answer OK");
-			session.Do("tap 6");
-			Assert.Contains("calling tel:0891112233 with Phone", session.Do("answer Mobile network"));
+
+			// a mobile call dials the normalized number; without a default dialer the user chooses among the other calling apps
+			session.Do("back");
+			Assert.Contains("[1] row: Business / +49 40 555123", session.Do("tap 4"));
+			session.Do("tap 2");
+			Assert.EndsWith("!! choose an app: [Phone] [Linphone]", session.Do("answer Mobile network"));
+			Assert.Contains("calling tel:%2B4940555123 (+4940555123) with Linphone", session.Do("answer Linphone"));
 		}
 
 		[Fact]

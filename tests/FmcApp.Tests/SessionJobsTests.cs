@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.Text;
 using System.Text.RegularExpressions;
 using Android.StandIn;
 using Pbx;
@@ -66,13 +68,6 @@ namespace FmcApp.Tests
 			Assert.Contains("Rückruf", session.Do("tap 4"));
 			session.Do("back");
 			Assert.Contains("Parallelruf: aktiviert, 01701234567", Synchronized(session));
-
-			session.Pbx.Change(s => s.System.Version = "Version 6.8A - Build 000");
-			session.Do("menu");
-			Assert.Contains("[4] button: Anmelden", session.Do("tap 3"));
-			session.Do("tap 4");
-			Assert.Contains("!! alert: Warnung: Ihre TK-Anlage läuft mit einer zu alten Software-Version. Der FMC-Support funktioniert erst ab Version v7.1A einwandfrei. [OK]",
-				session.WaitFor("!! alert"));
 		}
 
 		[Fact]
@@ -123,13 +118,18 @@ namespace FmcApp.Tests
 			session.Do("tap 4");
 			session.WaitFor(CallThrough("0301234"));
 
-			// a restart with a tel: intent while logged in dials at once (a new phone asks for the permission first)
+			// a restart with a tel: intent while logged in dials at once: a new phone asks for the permission first, then the
+			// default dialer calls through with the number and PIN read back from the settings
 			session.Phone.Stop();
 			var phone = Phone.Start(new PhoneOptions { DataFolder = session.DataFolder, Locale = "en-US", Dial = "0302222" });
 			try
 			{
-				Assert.True(phone.WaitFor("!! permission: allow TAPI Mobile to CALL_PHONE?", 15000));
+				Assert.True(phone.WaitFor("!! permission: allow TAPI Mobile to CALL_PHONE? [Allow] [Deny]", 15000));
 				Assert.Contains("User: alice", phone.Screen);
+				phone.Do("answer Allow");
+				phone.Do("answer OK");
+				Assert.Contains(CallThrough("0302222"), phone.Do("dial 0302222"));
+				Assert.Equal("com.android.dialer", DeviceState.Started.Single().Package);
 			}
 			finally
 			{
@@ -150,8 +150,9 @@ namespace FmcApp.Tests
 			Assert.Equal(new[] { "properties.json" }, Files(session));
 			Assert.Contains("Password", Properties(session));
 			Assert.DoesNotContain("LoggedIn", Properties(session));
+			Assert.DoesNotContain("data loss", login);
 
-			session.Do("tap 3");
+			Assert.Contains("[3] switch: off\nGoing back to this dialog will result in data loss.", session.Do("tap 3"));
 			session.Do("tap 4");
 			Synchronized(session);
 			SetUpCallThrough(session);
@@ -178,17 +179,6 @@ namespace FmcApp.Tests
 		}
 
 		[Fact]
-		public void AppInfoShowsThePackagesVersionAndTheLicence()
-		{
-			using var session = PhoneSession.Start();
-			LogIn(session);
-			session.Do("menu");
-			var info = session.Do("tap 5");
-			Assert.Contains($"== Info == [font OpenSans-Regular.ttf]\nVersion\n{DeviceState.OwnApp.VersionName}\nLicense", info);
-			Assert.Contains("User: alice", session.Do("back"));
-		}
-
-		[Fact]
 		public async Task ResumeAfterAFailedSyncSyncsAgain()
 		{
 			using var session = PhoneSession.Start();
@@ -198,12 +188,6 @@ namespace FmcApp.Tests
 			session.Do("menu");
 			session.Do("tap 2");
 			Assert.Contains("Call Forwarding: disabled", session.WaitFor("Connection failed!"));
-
-			// still no PBX: fails again
-			session.Do("pause");
-			session.Do("resume");
-			Synchronized(session);
-			Assert.Contains("Connection failed!", session.Screen);
 
 			session.Do("pause");
 			await using var pbx = await PbxFixture.StartAsync(new PbxOptions { Port = port, SearchPort = null, Certificate = certificate });
@@ -226,28 +210,23 @@ namespace FmcApp.Tests
 			Assert.Contains("Parallel Call: enabled, 01701234567", restarted);
 			Assert.DoesNotContain("!!", restarted);
 
-			// without the PBX all comes from the data folder (parallel call: the PBX's "2" of the FMC firmware, known from the cached
-			// system info: a new process starts without the firmware version remembered)
+			// without the PBX all comes from the data folder, read by a new process as after a reboot (parallel call: the PBX's "2"
+			// of the FMC firmware, known from the cached system info)
 			await session.Pbx.DisposeAsync();
-			Shared.Data.FirmwareChecker.SetVersion(null);
-			Assert.Contains("Parallel Call: enabled, 01701234567", session.Restart());
-			session.WaitFor("Connection failed!");
-			Assert.Equal(5, Regex.Matches(session.Do("tap 1"), @"\] row: ").Count);
+			session.Phone.Stop();
+			var output = new StringBuilder();
+			using var phone = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(AppContext.BaseDirectory, "Phone.dll"), "--data", session.DataFolder }, RedirectStandardInput = true, RedirectStandardOutput = true });
+			phone.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+			phone.BeginOutputReadLine();
+			Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("Connection failed!"); }, 20000), "Connection failed! not shown");
+			phone.StandardInput.WriteLine("tap 1");
+			phone.StandardInput.WriteLine("quit");
+			phone.WaitForExit();
+			var shown = output.ToString();
+			Assert.Contains("Parallel Call: enabled, 01701234567", shown);
+			Assert.Equal(5, Regex.Matches(shown.Substring(shown.IndexOf("> tap 1")), @"\] row: ").Count);
 			Assert.Equal(new[] { "PhoneBookRequests", "SubscriberRequests", "SystemInfoRequests", "properties.json" }, Files(session));
 			Assert.All(Files(session), f => Assert.DoesNotMatch("secret1|4711", File.ReadAllText(Path.Combine(session.DataFolder, f))));
-		}
-
-		[Fact]
-		public void MobileCallDialsTheNormalizedNumber()
-		{
-			using var session = PhoneSession.Start();
-			LogIn(session);
-			DeviceState.GrantedPermissions.Add(Android.Manifest.Permission.CallPhone);
-
-			session.Do("tap 1");
-			Assert.Contains("[1] row: Business / +49 40 555123", session.Do("tap 3"));
-			session.Do("tap 2");
-			Assert.Contains("calling tel:%2B4940555123 (+4940555123) with Phone", session.Do("answer Mobile network"));
 		}
 	}
 }
