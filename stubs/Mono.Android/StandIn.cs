@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Webkit;
 using Xamarin.Forms.StandIn;
 
 namespace Android.StandIn

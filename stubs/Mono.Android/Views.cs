@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Android: views, the window, the keyboard, the web view and the support library's toolbar views.
 using Android.OS;
-using Android.StandIn;
 
 namespace Android.Views
 {

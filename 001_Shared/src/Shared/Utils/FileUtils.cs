@@ -79,16 +79,14 @@ namespace Shared.Utils
         /// </summary>
         public static bool TryDeleteRecursive(string path)
         {
+            if (!Directory.Exists(path))
+            {
+                return TryDelete(path);
+            }
+
             try
             {
-                if (Directory.Exists(path))
-                {
-                    Directory.Delete(path, true);
-                }
-                else
-                {
-                    File.Delete(path);
-                }
+                Directory.Delete(path, true);
                 return true;
             }
             catch (Exception)
