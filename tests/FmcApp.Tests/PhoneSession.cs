@@ -43,11 +43,11 @@ namespace FmcApp.Tests
 		/// <summary>Runs one command as typed (e.g. "tap 3") and gives the stable screen after it.</summary>
 		public string Do(string command) => Phone.Do(command);
 
-		/// <summary>Stops the phone (if running) and starts it again on the same data folder; gives its first screen.</summary>
-		public string Restart()
+		/// <summary>Stops the phone (if running) and starts it again on the same data folder, with a tel: intent if <paramref name="dial"/> is given; gives its first screen.</summary>
+		public string Restart(string dial = null)
 		{
 			Phone?.Stop();
-			Phone = Phone.Start(new PhoneOptions { DataFolder = DataFolder, Locale = m_locale, NoDefaultDialer = m_noDefaultDialer });
+			Phone = Phone.Start(new PhoneOptions { DataFolder = DataFolder, Locale = m_locale, NoDefaultDialer = m_noDefaultDialer, Dial = dial });
 			return Phone.Screen;
 		}
 

@@ -117,24 +117,20 @@ namespace FmcApp.Tests
 			Assert.DoesNotContain("calling", session.Do("dial 0301234"));
 			session.Do("tap 4");
 			session.WaitFor(CallThrough("0301234"));
+			session.Do("back");
+			// the settings reach the phone's storage once the login's synchronization is over
+			Synchronized(session);
 
 			// a restart with a tel: intent while logged in dials at once: a new phone asks for the permission first, then the
 			// default dialer calls through with the number and PIN read back from the settings
-			session.Phone.Stop();
-			var phone = Phone.Start(new PhoneOptions { DataFolder = session.DataFolder, Locale = "en-US", Dial = "0302222" });
-			try
-			{
-				Assert.True(phone.WaitFor("!! permission: allow TAPI Mobile to CALL_PHONE? [Allow] [Deny]", 15000));
-				Assert.Contains("User: alice", phone.Screen);
-				phone.Do("answer Allow");
-				phone.Do("answer OK");
-				Assert.Contains(CallThrough("0302222"), phone.Do("dial 0302222"));
-				Assert.Equal("com.android.dialer", DeviceState.Started.Single().Package);
-			}
-			finally
-			{
-				phone.Stop();
-			}
+			Assert.Contains("User: alice", session.Restart("0302222"));
+			session.WaitFor("!! permission: allow TAPI Mobile to CALL_PHONE? [Allow] [Deny]");
+			session.Do("answer Allow");
+			session.Do("answer OK");
+			Assert.Contains(CallThrough("0302222"), session.Do("dial 0302222"));
+			Assert.Equal("com.android.dialer", DeviceState.Started.Single().Package);
+			session.Do("back");
+			Synchronized(session);
 		}
 
 		[Fact]
