@@ -14,7 +14,7 @@ namespace FmcApp.Tests
 		static string LogIn(PhoneSession session, string user = "alice", string password = "secret1")
 		{
 			session.LogIn(user, password);
-			return session.Until(s => s.Contains("User: " + user) && !s.Contains("Synchronizing"), "main page");
+			return session.Synchronized();
 		}
 
 		static PbxSettings Settings(PhoneSession session, string user = "alice")
@@ -33,7 +33,7 @@ namespace FmcApp.Tests
 				session.Do(command);
 			}
 			session.Do("back");
-			return session.Until(s => !s.Contains("Synchronizing") && !s.Contains("Pending Changes"), "main page, synchronized");
+			return session.Synchronized();
 		}
 
 		[Fact]

@@ -107,6 +107,19 @@ namespace FmcApp.Tests
 			return Until(s => !s.Contains("switch:") || s.Contains("!! alert"), "main page or alert");
 		}
 
+		/// <summary>
+		/// Waits until the main page shows no synchronization and no pending change, and the app has saved that it is logged in, as it does when the
+		/// login's synchronization is over (while that one fetches the system info the main page shows none); gives the main page.
+		/// </summary>
+		public string Synchronized()
+			=> Until(s => s.Contains("image: dial_icon") && !Regex.IsMatch(s, "Synchroni|Pending|Ausstehende") && LoggedInSaved(), "main page, synchronized");
+
+		private bool LoggedInSaved()
+		{
+			var properties = Path.Combine(DataFolder, "properties.json");
+			return File.Exists(properties) && File.ReadAllText(properties).Contains("\"LoggedIn\"");
+		}
+
 		// The number of the last enabled button shown (licence: Accept, connection page: Connect, login page: Login).
 		private int LastButton() => Item("] button:", Screen.Split('\n').Count(l => l.StartsWith('[') && l.Contains("] button:")));
 

@@ -20,11 +20,8 @@ namespace FmcApp.Tests
 		static string LogIn(PhoneSession session)
 		{
 			session.LogIn();
-			return Synchronized(session);
+			return session.Synchronized();
 		}
-
-		static string Synchronized(PhoneSession session)
-			=> session.Until(s => s.Contains("image: dial_icon") && !Regex.IsMatch(s, "Synchroni|Pending|Ausstehende"), "main page, synchronized");
 
 		// Menu → Settings: parallel call to the shown target, call-through number and PIN; back sends it.
 		static string SetUpCallThrough(PhoneSession session)
@@ -35,7 +32,7 @@ namespace FmcApp.Tests
 			session.Do("type 5 +49 30 1234");
 			session.Do("type 6 4711");
 			session.Do("back");
-			return Synchronized(session);
+			return session.Synchronized();
 		}
 
 		// Taps the dial pad's keys: 1–9 are items 2–10, 0 is item 11.
@@ -67,7 +64,7 @@ namespace FmcApp.Tests
 			Assert.Contains("Zielrufnummer", session.Do("tap 1"));
 			Assert.Contains("Rückruf", session.Do("tap 4"));
 			session.Do("back");
-			Assert.Contains("Parallelruf: aktiviert, 01701234567", Synchronized(session));
+			Assert.Contains("Parallelruf: aktiviert, 01701234567", session.Synchronized());
 		}
 
 		[Fact]
@@ -119,7 +116,7 @@ namespace FmcApp.Tests
 			session.WaitFor(CallThrough("0301234"));
 			session.Do("back");
 			// the settings reach the phone's storage once the login's synchronization is over
-			Synchronized(session);
+			session.Synchronized();
 
 			// a restart with a tel: intent while logged in dials at once: a new phone asks for the permission first, then the
 			// default dialer calls through with the number and PIN read back from the settings
@@ -130,7 +127,7 @@ namespace FmcApp.Tests
 			Assert.Contains(CallThrough("0302222"), session.Do("dial 0302222"));
 			Assert.Equal("com.android.dialer", DeviceState.Started.Single().Package);
 			session.Do("back");
-			Synchronized(session);
+			session.Synchronized();
 		}
 
 		[Fact]
@@ -150,7 +147,7 @@ namespace FmcApp.Tests
 
 			Assert.Contains("[3] switch: off\nGoing back to this dialog will result in data loss.", session.Do("tap 3"));
 			session.Do("tap 4");
-			Synchronized(session);
+			session.Synchronized();
 			SetUpCallThrough(session);
 			Assert.DoesNotContain("Password", Properties(session));
 			session.Do("menu");
@@ -162,7 +159,7 @@ namespace FmcApp.Tests
 
 			session.Do("type 2 secret1");
 			session.Do("tap 4");
-			Synchronized(session);
+			session.Synchronized();
 			session.Do("menu");
 			Assert.Contains("!! alert: Warning: Resetting TAPI Mobile will delete any authentication data and settings. [OK] [Cancel]", session.Do("tap 4"));
 			Assert.Contains("User: alice", session.Do("answer Cancel"));
