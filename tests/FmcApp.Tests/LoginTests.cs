@@ -60,11 +60,20 @@ namespace FmcApp.Tests
 		}
 
 		[Fact]
-		public void OutdatedFirmwareShowsItsWarning()
+		public void OnlyOutdatedFirmwareShowsItsWarning()
 		{
-			using var session = PhoneSession.Start(new PbxOptions { Port = 0, SearchPort = 0, Firmware = "Version 6.8A - Build 000" });
+			using (var session = PhoneSession.Start(new PbxOptions { Port = 0, SearchPort = 0, Firmware = "Version 6.8A - Build 000" }))
+			{
+				Assert.Contains("!! alert: Warning: Your TK-Anlage is running an outdated software v6.8A. The Fixed Mobile Convergence support will work properly starting with v7.1A. [OK]", session.LogIn());
+			}
 
-			Assert.Contains("!! alert: Warning: Your TK-Anlage is running an outdated software v6.8A. The Fixed Mobile Convergence support will work properly starting with v7.1A. [OK]", session.LogIn());
+			// a later firmware with a two-digit major version: no warning, and the parallel call's "2" of the FMC firmware reads as enabled
+			using (var session = PhoneSession.Start(new PbxOptions { Port = 0, SearchPort = 0, Firmware = "Version 10.0A - Build 001" }))
+			{
+				session.Pbx.Change(s => s.Users.Single(u => u.Name == "alice").Settings.Par = new PbxForwarding { State = 2, Number = "01701234567" });
+				Assert.Contains("User: alice", session.LogIn());
+				Assert.Contains("Parallel Call: enabled, 01701234567", session.Synchronized());
+			}
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using Shared.Data;
 using Shared.Utils;
 using Xamarin.Forms;
 
@@ -17,7 +18,7 @@ namespace Shared.Controllers
 				: null;
 
 			needUpdate = !string.IsNullOrWhiteSpace(cleanVersion);
-			if (needUpdate && string.Compare(cleanVersion, minVersion, true) < 0)
+			if (needUpdate && FirmwareChecker.CompareVersions(cleanVersion, minVersion) < 0)
 			{
 				needUpdate = false;
 
