@@ -140,10 +140,17 @@ namespace FmcApp.Tests
 			session.Do("menu");
 			var login = session.Do("tap 3");
 			Assert.Contains("[2] entry: *******\nSave Credentials\n[3] switch: on", login);
-			Assert.Equal(new[] { "properties.json" }, Files(session));
+			Assert.Equal(new[] { "properties.json", "settings.key" }, Files(session));
 			Assert.Contains("Password", Properties(session));
 			Assert.DoesNotContain("LoggedIn", Properties(session));
 			Assert.DoesNotContain("data loss", login);
+
+			// the settings alone don't give the password back: its key is this installation's own, in a file of its own
+			var copy = Directory.CreateTempSubdirectory("phone-copy-").FullName;
+			File.WriteAllText(Path.Combine(copy, "properties.json"), Properties(session));
+			Assert.Contains("[1] entry: alice\nPassword\n[2] entry: (empty)", Phone.Start(new PhoneOptions { DataFolder = copy }).Screen);
+			Assert.Contains("[2] entry: *******", session.Restart());
+			Directory.Delete(copy, true);
 
 			Assert.Contains("[3] switch: off\nGoing back to this dialog will result in data loss.", session.Do("tap 3"));
 			session.Do("tap 4");
@@ -166,7 +173,7 @@ namespace FmcApp.Tests
 			session.Do("menu");
 			session.Do("tap 4");
 			Assert.Contains("Welcome to TAPI Mobile", session.Do("answer OK"));
-			Assert.Equal(new[] { "properties.json" }, Files(session));
+			Assert.Equal(new[] { "properties.json", "settings.key" }, Files(session));
 			Assert.DoesNotMatch("alice|Pin|LicenseAccepted|LoggedIn|TrustedCertificates", Properties(session));
 			Assert.Contains("Welcome to TAPI Mobile", session.Restart());
 		}
@@ -218,7 +225,7 @@ namespace FmcApp.Tests
 			var shown = output.ToString();
 			Assert.Contains("Parallel Call: enabled, 01701234567", shown);
 			Assert.Equal(5, Regex.Matches(shown.Substring(shown.IndexOf("> tap 1")), @"\] row: ").Count);
-			Assert.Equal(new[] { "PhoneBookRequests", "SubscriberRequests", "SystemInfoRequests", "properties.json" }, Files(session));
+			Assert.Equal(new[] { "PhoneBookRequests", "SubscriberRequests", "SystemInfoRequests", "properties.json", "settings.key" }, Files(session));
 			Assert.All(Files(session), f => Assert.DoesNotMatch("secret1|4711", File.ReadAllText(Path.Combine(session.DataFolder, f))));
 		}
 	}

@@ -8,11 +8,12 @@ using Shared.Utils;
 namespace Shared.Data
 {
 	/// <summary>
-	/// Encrypts the secrets (password, PIN) kept in the app's settings: AES with the app's key and a random IV per value, as base64.
+	/// Encrypts the secrets (password, PIN) kept in the app's settings: AES with a random IV per value, as base64, with a random key
+	/// made for this installation and kept apart from the settings, in its own file in the app's folder.
 	/// </summary>
 	public static class Cipher
 	{
-		private static readonly byte[] key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("TAPI Mobile / FMC App settings"));
+		private static readonly string keyFileName = "settings.key";
 
 		/// <summary>
 		/// A value to encrypt or decrypt and where the result goes.
@@ -61,6 +62,26 @@ namespace Shared.Data
 			}
 		}
 
+		/// <summary>
+		/// Gets the key of this installation, made on first use.
+		/// </summary>
+		private static byte[] Key()
+		{
+			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), keyFileName);
+			if (File.Exists(path))
+			{
+				return File.ReadAllBytes(path);
+			}
+
+			var key = new byte[32];
+			using (var random = RandomNumberGenerator.Create())
+			{
+				random.GetBytes(key);
+			}
+			FileUtils.TryOverride(path, target => target.Write(key, 0, key.Length));
+			return key;
+		}
+
 		private static Optional<string> Encrypt(string value)
 		{
 			if (value == null)
@@ -70,7 +91,7 @@ namespace Shared.Data
 
 			using (var aes = Aes.Create())
 			{
-				aes.Key = key;
+				aes.Key = Key();
 				aes.GenerateIV();
 				var plain = Encoding.UTF8.GetBytes(value);
 				var encrypted = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
@@ -93,7 +114,7 @@ namespace Shared.Data
 
 				using (var aes = Aes.Create())
 				{
-					aes.Key = key;
+					aes.Key = Key();
 					var iv = new byte[16];
 					Array.Copy(data, iv, iv.Length);
 					aes.IV = iv;
