@@ -36,9 +36,9 @@ namespace Pbx
 				case "app_amt_list":
 					return Json(Array(state.Lines.Select(l => new JsonObject { ["amtId"] = l.Id, ["name"] = l.Name })));
 				case "app_msn_aws_list":
-					return query.ContainsKey("msnId")
-						? Successful(SetMsn(state, Get("msnId"), Get("msnTyp"), Get("switchOnOff"), Get("ziel")))
-						: Json(Array(state.Msns.Select(Msn)));
+					return Json(Array(state.Msns.Select(Msn)));
+				case "app_msn_aws_set":
+					return Successful(SetMsn(state, Get("msnId"), Get("msnTyp"), Get("switchOnOff"), Get("ziel")));
 				case "app_gespr_list":
 					var calls = state.Calls.Skip(Int(Get("offset")) ?? 0);
 					return Json(Array((Int(Get("limit")) is int limit ? calls.Take(limit) : calls).Select(Call)));

@@ -66,14 +66,16 @@ namespace FmcApp.Tests
 			requests.SubscriberRequests.SetCallWaiting(false);
 			requests.SubscriberRequests.SetCallProtection(true);
 			requests.SubscriberRequests.SetNoReplyForwarding(null, null, "0308888");
+			// set again while the first set is being sent: sent after the others, which are all sent
+			session.Once("app_tn_set", () => requests.SubscriberRequests.SetCallWaiting(true));
 			await Sync(requests);
 
-			Assert.Equal(new[] { "app_tn_set?function=cw&switchOnOff=0", "app_tn_set?function=dnd&switchOnOff=1", "app_tn_set?function=cfnr&switchOnOff=1&number=0308888&cfnrTime=30", "app_tn_get" },
+			Assert.Equal(new[] { "app_tn_set?function=cw&switchOnOff=0", "app_tn_set?function=dnd&switchOnOff=1", "app_tn_set?function=cfnr&switchOnOff=1&number=0308888&cfnrTime=30", "app_tn_set?function=cw&switchOnOff=1", "app_tn_get" },
 				session.Commands.Where(c => c.StartsWith("app_tn_")));
 			var alice = m_pbx.Read(s => s.Users[0].Settings);
-			Assert.Equal((false, true, 1, "0308888", 30), (alice.Cw, alice.Dnd, alice.Cfnr.State, alice.Cfnr.Number, alice.CfnrTime));
+			Assert.Equal((true, true, 1, "0308888", 30), (alice.Cw, alice.Dnd, alice.Cfnr.State, alice.Cfnr.Number, alice.CfnrTime));
 			var settings = Reload(requests).SubscriberRequests.Settings;
-			Assert.Equal((false, true, true, "0308888", 30), (settings.CallWaiting.Value, settings.CallProtection.Value, settings.Forwardings.NoReply.Enabled.Value, settings.Forwardings.NoReply.Number.Value, settings.NoReplyTimeout.Value));
+			Assert.Equal((true, true, true, "0308888", 30), (settings.CallWaiting.Value, settings.CallProtection.Value, settings.Forwardings.NoReply.Enabled.Value, settings.Forwardings.NoReply.Number.Value, settings.NoReplyTimeout.Value));
 		}
 
 		[Fact]
@@ -84,13 +86,20 @@ namespace FmcApp.Tests
 			Assert.False((await requests.Update(all: true)).Successful);
 			Assert.True(requests.MsnCallForwardingRequests.HasPendingRequests);
 
-			var retried = Reload(requests);
+			requests.Save();
+			var session = new RecordingSession(m_pbx.CreateSession());
+			var retried = Open(session);
+			retried.MsnCallForwardingRequests.SetForwarding("12", MsnCallForwardingType.Busy, true, "0172000");
+			// set again while the first set is being sent: sent after the other one, which is sent too
+			session.Once("app_msn_aws_set", () => retried.MsnCallForwardingRequests.SetForwarding("11", MsnCallForwardingType.Unconditional, true, "0171888"));
 			await Sync(retried);
 			Assert.False(retried.MsnCallForwardingRequests.HasPendingRequests);
-			var unconditional = m_pbx.Read(s => s.Msns[0].Unconditional);
-			Assert.Equal((1, "0171999"), (unconditional.State, unconditional.Number));
+			Assert.Equal(new[] { "app_msn_aws_set?msnId=11&msnTyp=0&switchOnOff=1&ziel=0171999", "app_msn_aws_set?msnId=12&msnTyp=1&switchOnOff=1&ziel=0172000", "app_msn_aws_set?msnId=11&msnTyp=0&switchOnOff=1&ziel=0171888" },
+				session.Commands.Where(c => c.StartsWith("app_msn_aws_set")));
+			var (unconditional, busy) = m_pbx.Read(s => (s.Msns[0].Unconditional, s.Msns[1].Busy));
+			Assert.Equal((1, "0171888", 1, "0172000"), (unconditional.State, unconditional.Number, busy.State, busy.Number));
 			var forwarding = Reload(retried).MsnCallForwardingRequests.Forwardings.Single(m => m.MsnId == "11").Forwardings[MsnCallForwardingType.Unconditional];
-			Assert.Equal((true, "0171999"), (forwarding.Enabled.Value, forwarding.Number.Value));
+			Assert.Equal((true, "0171888"), (forwarding.Enabled.Value, forwarding.Number.Value));
 		}
 
 		[Fact]
@@ -122,6 +131,14 @@ namespace FmcApp.Tests
 			loaded = Reload(loaded);
 			Assert.Equal("2", loaded.ConfigurationRequests.Configurations.Single(c => c.Enabled == true).Id.Value);
 			Assert.False(loaded.ConfigurationRequests.Autoswitch);
+
+			// autoswitch set while a switch is being sent: sent after it
+			var session = new RecordingSession(m_pbx.CreateSession());
+			var changed = Open(session);
+			changed.ConfigurationRequests.SetConfiguration("3", null);
+			session.Once("app_konfig_set", () => changed.ConfigurationRequests.SetConfiguration(null, true));
+			await Sync(changed);
+			Assert.Equal(("3", true), m_pbx.Read(s => (s.Configurations.Single(c => c.Current).Id, s.Autoswitch)));
 		}
 
 		[Fact]
@@ -131,9 +148,9 @@ namespace FmcApp.Tests
 			var requests = Open(session);
 			await Sync(requests);
 			var files = requests.FaxVoiceMailRequests.MessageBoxes.SelectMany(b => b.Messages).ToDictionary(m => m.Id.Value, m => m.FilePath);
-			// <box>/<date as yyyyMMddhhmmss, 12-hour>-<id>.wav|.pdf
+			// <box>/<date as yyyyMMddHHmmss>-<id>.wav|.pdf
 			var folder = Path.Combine(m_folder.FullName, "FaxVoiceMailRequestsData");
-			Assert.Equal(Path.Combine(folder, "21", "20250303052011-501.wav"), files["501"]);
+			Assert.Equal(Path.Combine(folder, "21", "20250303172011-501.wav"), files["501"]);
 			Assert.Equal(Path.Combine(folder, "22", "20250304100544-601.pdf"), files["601"]);
 			Assert.Equal(("RIFF", "%PDF"), (Encoding.ASCII.GetString(File.ReadAllBytes(files["501"]), 0, 4), Encoding.ASCII.GetString(File.ReadAllBytes(files["601"]), 0, 4)));
 
@@ -178,10 +195,27 @@ namespace FmcApp.Tests
 
 			public List<string> Commands { get; } = new List<string>();
 
+			private Action<string> m_requested;
+
 			public SessionRequest<Stream> RequestAsync(string action)
 			{
 				Commands.Add(action);
-				return m_session.RequestAsync(action);
+				var request = m_session.RequestAsync(action);
+				m_requested?.Invoke(action);
+				return request;
+			}
+
+			// Makes a change once the next command starting with this text is sent, before its reply comes.
+			public void Once(string command, Action change)
+			{
+				m_requested = c =>
+				{
+					if (c.StartsWith(command))
+					{
+						m_requested = null;
+						change();
+					}
+				};
 			}
 
 			public Task Close(bool cancel) => m_session.Close(cancel);

@@ -174,7 +174,8 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
                             {
                                 var response = await FaxVoiceMailRequests.RequestMessageDownload(
                                     session, (string)message.BoxId, (string)message.Id);
-                                if (successful = response.Successful)
+                                successful &= response.Successful;
+                                if (response.Successful)
                                     if (response.Result != null) FileUtils.TryOverride(message.FilePath, target =>
                                     {
                                         using (response.Result)

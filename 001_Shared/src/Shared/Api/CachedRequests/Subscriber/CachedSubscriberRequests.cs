@@ -62,7 +62,7 @@ namespace Shared.Api.CachedRequests.Subscriber
 
                     if (successful)
                     {
-                        m_pendingRequests.RemoveAt(0);
+                        m_pendingRequests.Remove(request);
                     }
 
                     successful = successful && !cancellationToken.IsCancellationRequested;

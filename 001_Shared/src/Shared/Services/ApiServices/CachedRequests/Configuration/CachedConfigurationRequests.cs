@@ -122,7 +122,7 @@ namespace Shared.Api.CachedRequests.Configuration
 				{
 					// Remove request from queue
 
-					m_pendingRequests.RemoveAt(0);
+					m_pendingRequests.Remove(pendingRequest);
 
 					// Wait
 
@@ -167,6 +167,8 @@ namespace Shared.Api.CachedRequests.Configuration
 
 			if (m_pendingRequests.Count == 0)
 				m_pendingRequests.Add(new JsonPendingRequest(new JsonObject()));
+			else // a copy, so that a request being sent keeps its values
+				m_pendingRequests[0] = new JsonPendingRequest(new JsonObject(m_pendingRequests[0].Json));
 
 			if (configurationId != null)
 				m_pendingRequests[0].Id = configurationId;

@@ -39,7 +39,7 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
 							default: return null;
 						}
 
-						return Date.Map((v) => v.ToString("yyyyMMddhhmmss")).OrDefault("") + "-" + messageId + fileExtension;
+						return Date.Map((v) => v.ToString("yyyyMMddHHmmss")).OrDefault("") + "-" + messageId + fileExtension;
 					}
 				}
 

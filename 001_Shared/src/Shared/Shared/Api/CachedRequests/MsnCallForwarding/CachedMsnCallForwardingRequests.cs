@@ -35,7 +35,7 @@ namespace Shared.Api.CachedRequests.MsnCallForwarding
                 allOk = allOk && result.Result;
                 if (successful)
                 {
-                    m_pendingRequests.RemoveAt(0);
+                    m_pendingRequests.Remove(current);
                 }
             }
 

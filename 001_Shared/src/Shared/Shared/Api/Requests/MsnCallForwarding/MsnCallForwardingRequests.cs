@@ -46,7 +46,7 @@ namespace Shared.Api.Requests.MsnCallForwarding
             String number
         )
         {
-            StringBuilder accumulator = new StringBuilder(value: "app_msn_aws_list");
+            StringBuilder accumulator = new StringBuilder(value: "app_msn_aws_set");
 
             SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
                 .AppendHttpQuery(parameter: new[]
