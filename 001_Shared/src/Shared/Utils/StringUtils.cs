@@ -10,10 +10,9 @@ namespace Shared.Utils
     {
         public static string ToHttpQuery(this IEnumerable<KeyValuePair<string, string>> parameters, bool escape = true)
         {
-            var httpQuery = AppendHttpQuery(new StringBuilder(), parameters).ToString();
-            if (!escape)
-                return httpQuery;
-            return Uri.EscapeDataString(httpQuery);
+            if (escape)
+                parameters = parameters?.Select(v => KeyValuePair.Create(Uri.EscapeDataString(v.Key), Uri.EscapeDataString(v.Value ?? "")));
+            return AppendHttpQuery(new StringBuilder(), parameters).ToString();
         }
 
         public static StringBuilder AppendHttpQuery(this StringBuilder stringBuilder, IEnumerable<KeyValuePair<string, string>> parameter)

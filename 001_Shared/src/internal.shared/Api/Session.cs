@@ -151,6 +151,10 @@ namespace Shared.Api
 				try
 				{
 					var response = await request.GetResponseAsync();
+					lock (requestLock)
+					{
+						timeoutTask = null;
+					}
 
 					stream = (response as HttpWebResponse)?.GetResponseStream();
 				}
