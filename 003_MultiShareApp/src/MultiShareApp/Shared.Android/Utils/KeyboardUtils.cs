@@ -12,7 +12,7 @@ namespace Shared.Utils
     {
         public static void HideKeyboard()
         {
-            if (Android.App.Application.Context is Activity a &&
+            if (Xamarin.Forms.Forms.Context is Activity a &&
                 a.GetSystemService(Context.InputMethodService) is InputMethodManager im)
             {
                 var currentFocus = a.CurrentFocus;
