@@ -48,7 +48,14 @@ namespace Shared.Utils
                 {
                     write(stream);
                 }
-                File.Move(temporary, path, true);
+                if (File.Exists(path))
+                {
+                    File.Replace(temporary, path, null);
+                }
+                else
+                {
+                    File.Move(temporary, path);
+                }
                 return true;
             }
             catch (Exception)

@@ -11,7 +11,7 @@ namespace Shared.Utils
         public static string ToHttpQuery(this IEnumerable<KeyValuePair<string, string>> parameters, bool escape = true)
         {
             if (escape)
-                parameters = parameters?.Select(v => KeyValuePair.Create(Uri.EscapeDataString(v.Key), Uri.EscapeDataString(v.Value ?? "")));
+                parameters = parameters?.Select(v => new KeyValuePair<string, string>(Uri.EscapeDataString(v.Key), Uri.EscapeDataString(v.Value ?? "")));
             return AppendHttpQuery(new StringBuilder(), parameters).ToString();
         }
 
