@@ -105,12 +105,16 @@ namespace FmcApp.Tests
 		[Fact]
 		public async Task GroupLogInAndOutReachThePbx()
 		{
-			var requests = Open();
+			var session = new RecordingSession(m_pbx.CreateSession());
+			var requests = Open(session);
 			await Sync(requests);
-			requests.GroupRequests.SetGroupState("31", false, true);
+			requests.GroupRequests.SetGroupState("31", true, false);
+			requests.GroupRequests.SetGroupState("32", true, null);
+			// set again while the first set is being sent: sent after the other one, which is sent too
+			session.Once("app_group_logchange", () => requests.GroupRequests.SetGroupState("31", false, true));
 			await Sync(requests);
 
-			Assert.Equal((false, true), m_pbx.Read(s => (s.Groups[0].Incoming, s.Groups[0].Outgoing)));
+			Assert.Equal((false, true, true), m_pbx.Read(s => (s.Groups[0].Incoming, s.Groups[0].Outgoing, s.Groups[1].Incoming)));
 			var group = Reload(requests).GroupRequests.Groups.Single(g => g.Id == "31");
 			Assert.Equal((false, true), (group.Incomming.Value, group.Outgoing.Value));
 		}
@@ -157,15 +161,17 @@ namespace FmcApp.Tests
 			requests.FaxVoiceMailRequests.RequestSetMessageBox("21", false, true);
 			requests.FaxVoiceMailRequests.RequestDeleteMessage("21", "502");
 			requests.FaxVoiceMailRequests.RequestSetMessageNew("21", "501", false);
+			// set again while the first set is being sent: sent after it, and the others are sent too
+			session.Once("app_set_msg_state", () => requests.FaxVoiceMailRequests.RequestSetMessageNew("21", "501", true));
 			session.Commands.Clear();
 			await Sync(requests);
 
-			Assert.Equal(new[] { "app_set_msg_state?boxId=21&msgId=501&msgStatus=0", "app_delete_msg?boxId=21&msgId=502", "app_vmf_box_state?boxId=21&activate=0&permanent=1" },
+			Assert.Equal(new[] { "app_set_msg_state?boxId=21&msgId=501&msgStatus=0", "app_set_msg_state?boxId=21&msgId=501&msgStatus=1", "app_delete_msg?boxId=21&msgId=502", "app_vmf_box_state?boxId=21&activate=0&permanent=1" },
 				session.Commands.Where(c => c.StartsWith("app_set_msg_state") || c.StartsWith("app_delete_msg") || c.StartsWith("app_vmf_box_state")));
-			Assert.Equal((false, false, false, true), m_pbx.Read(s => (s.Messages.Single(m => m.Id == "501").IsNew, s.Messages.Any(m => m.Id == "502"), s.Boxes[0].Active, s.Boxes[0].Permanent)));
+			Assert.Equal((true, false, false, true), m_pbx.Read(s => (s.Messages.Single(m => m.Id == "501").IsNew, s.Messages.Any(m => m.Id == "502"), s.Boxes[0].Active, s.Boxes[0].Permanent)));
 			Assert.False(File.Exists(files["502"]));
 			var box = Reload(requests).FaxVoiceMailRequests.MessageBoxes.Single(b => b.Id == "21");
-			Assert.Equal((false, true, "501", false), (box.Enabled.Value, box.Permanent.Value, box.Messages.Single().Id.Value, box.Messages.Single().IsNew.Value));
+			Assert.Equal((false, true, "501", true), (box.Enabled.Value, box.Permanent.Value, box.Messages.Single().Id.Value, box.Messages.Single().IsNew.Value));
 		}
 
 		[Fact]

@@ -102,7 +102,7 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
                 {
                     if (!(await update(session, request)).Successful)
                         return false;
-                    m_pendingRequests.RemoveAt(iRequest);
+                    m_pendingRequests.Remove(request);
                 }
                 else
                     ++iRequest;

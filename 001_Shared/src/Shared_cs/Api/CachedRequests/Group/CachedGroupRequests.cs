@@ -85,7 +85,7 @@ namespace Shared.Api.CachedRequests.Group
 					all = all && (bool?)response.Result?.Successful == true;
 					if (successful)
 					{
-						m_pendingRequests.RemoveAt(0);
+						m_pendingRequests.Remove(pendingRequest);
 					}
 					successful = successful && !cancellationToken.IsCancellationRequested;
 				}
