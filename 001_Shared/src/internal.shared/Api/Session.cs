@@ -100,7 +100,7 @@ namespace Shared.Api
 			var request = WebRequest.CreateHttp(new Uri(this.m_uri + command));
 			request.CookieContainer = this.m_cookieContainer;
 			request.Credentials = this.m_credentials;
-			request.Expect = "application/json";
+			request.Accept = "application/json";
 			request.KeepAlive = this.m_keepAlive;
 			var requestLock = new object();
 			var aborted = false;
