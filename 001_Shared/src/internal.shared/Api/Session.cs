@@ -172,19 +172,19 @@ namespace Shared.Api
 		/// <returns>   A task that allows cancelling the request. </returns>
 		public SessionRequest<Stream> RequestAsync(string command)
 		{
-			if (!this.m_closed)
+			lock (this.m_instanceLock)
 			{
-				lock (this.m_instanceLock)
+				if (!this.m_closed)
 				{
 					var previousTask = this.m_requestTask;
 					var request = SessionRequest.Create<Stream>((cancellationToken) => RequestAsync(previousTask, command, cancellationToken));
 					this.m_requestTask = request.Task;
 					return request;
 				}
-			}
-			else
-			{
-				return SessionRequest.Create<Stream>((cancellationToken) => Task.FromResult(default(SessionResponse<Stream>)));
+				else
+				{
+					return SessionRequest.Create<Stream>((cancellationToken) => Task.FromResult(default(SessionResponse<Stream>)));
+				}
 			}
 		}
 
