@@ -1,9 +1,7 @@
 using Shared;
-using Shared.UI;
 using System;
 using Shared.Utils;
 using FmcApp.Data;
-using FmcApp.UI;
 using Xamarin.Forms;
 using Shared.Data;
 using FmcApp.Controllers;

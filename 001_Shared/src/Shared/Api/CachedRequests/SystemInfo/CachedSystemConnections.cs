@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Shared.Api.Requests.SystemInfo;
-using Shared.Logger;
-using Shared.Models;
 using Shared.Utils;
 using Xamarin.Forms;
 

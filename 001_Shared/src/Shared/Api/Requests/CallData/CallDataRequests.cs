@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Json;
 using System.Linq;
 using System.Text;
-using Shared.Logger;
 using Shared.Utils;
 using Xamarin.Forms;
 

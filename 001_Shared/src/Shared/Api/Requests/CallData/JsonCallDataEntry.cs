@@ -1,5 +1,4 @@
 using System.Json;
-using Shared.Logger;
 using Shared.Utils;
 using Xamarin.Forms;
 

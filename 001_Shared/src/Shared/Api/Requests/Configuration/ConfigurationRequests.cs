@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
-using Shared.Logger;
 using Shared.Utils;
 
 namespace Shared.Api.Requests.Configuration

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Json;
-using Shared.Logger;
 using Shared.Utils;
 using Xamarin.Forms;
 
