@@ -268,7 +268,7 @@ namespace FmcApp.Controllers
 			UserInfo userInfo = m_properties.User;
 			var systemSettings = m_requests.SubscriberRequests.Settings;
 			var forwardings = systemSettings.Forwardings;
-			var cft = forwardings[SubscriberCallForwardingType.Always];
+			var cft = forwardings[SubscriberCallForwardingType.Unconditional];
 			var cfp = forwardings[SubscriberCallForwardingType.Parallel];
 
 			pageModel.CallForwarding = cft.Enabled;
@@ -293,7 +293,7 @@ namespace FmcApp.Controllers
 			UserInfo userInfo = m_properties.User;
 			var systemSettings = m_requests.SubscriberRequests.Settings;
 			var forwardings = systemSettings.Forwardings;
-			var cft = forwardings[SubscriberCallForwardingType.Always];
+			var cft = forwardings[SubscriberCallForwardingType.Unconditional];
 			var cfp = forwardings[SubscriberCallForwardingType.Parallel];
 
 			CallForwardingPageModel pageModel = new CallForwardingPageModel
@@ -351,13 +351,13 @@ namespace FmcApp.Controllers
 				{
 					if (type != SubscriberCallForwardingType.Parallel)
 					{
-						subscriberRequests.SetForwarding(type, false, type == SubscriberCallForwardingType.Always ? (model.TargetNumber ?? "") : null);
+						subscriberRequests.SetForwarding(type, false, type == SubscriberCallForwardingType.Unconditional ? (model.TargetNumber ?? "") : null);
 					}
 				}
 			}
 			else
 			{
-				subscriberRequests.SetForwarding(SubscriberCallForwardingType.Always, true, model.TargetNumber ?? "");
+				subscriberRequests.SetForwarding(SubscriberCallForwardingType.Unconditional, true, model.TargetNumber ?? "");
 			}
 			subscriberRequests.SetForwarding(SubscriberCallForwardingType.Parallel, model.ParallelCall, model.ParallelCall ? (model.TargetNumber ?? "") : null);
 		}
