@@ -203,11 +203,11 @@ namespace FmcApp.Tests
 
 			private Action<string> m_requested;
 
-			public SessionRequest<Stream> RequestAsync(string action)
+			public SessionRequest<Stream> RequestAsync(string command)
 			{
-				Commands.Add(action);
-				var request = m_session.RequestAsync(action);
-				m_requested?.Invoke(action);
+				Commands.Add(command);
+				var request = m_session.RequestAsync(command);
+				m_requested?.Invoke(command);
 				return request;
 			}
 

@@ -6,7 +6,7 @@ namespace Shared.Api
 {
     public interface ISession
     {
-        SessionRequest<Stream> RequestAsync(string action);
+        SessionRequest<Stream> RequestAsync(string command);
 
         Task Close(bool cancel);
     }

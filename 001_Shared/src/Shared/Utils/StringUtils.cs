@@ -15,11 +15,11 @@ namespace Shared.Utils
             return AppendHttpQuery(new StringBuilder(), parameters).ToString();
         }
 
-        public static StringBuilder AppendHttpQuery(this StringBuilder stringBuilder, IEnumerable<KeyValuePair<string, string>> parameter)
+        public static StringBuilder AppendHttpQuery(this StringBuilder stringBuilder, IEnumerable<KeyValuePair<string, string>> parameters)
         {
             stringBuilder.Append('?');
 
-            foreach (var keyValuePair in parameter ?? Enumerable.Empty<KeyValuePair<string, string>>())
+            foreach (var keyValuePair in parameters ?? Enumerable.Empty<KeyValuePair<string, string>>())
                 stringBuilder.Append(keyValuePair.Key).Append('=').Append(keyValuePair.Value).Append('&');
 
             return stringBuilder.Remove(stringBuilder.Length - 1, 1);

@@ -17,7 +17,7 @@ namespace Shared.Api.Requests.FaxVoiceMail
         )
         {
             SessionRequest<Stream>  request = session.RequestAsync(
-                action: "app_vmf_box_list"
+                command: "app_vmf_box_list"
             );
 
             return request.Map(map: stream =>
@@ -36,8 +36,8 @@ namespace Shared.Api.Requests.FaxVoiceMail
         {
             StringBuilder accumulator = new StringBuilder(value: "app_vmf_box_state");
 
-            SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
-                .AppendHttpQuery(parameter: new[]
+            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "boxId",       value: boxId),
                     KeyValuePair.Create(key: "activate",    value: enabled.ToNumericString()),
@@ -56,8 +56,8 @@ namespace Shared.Api.Requests.FaxVoiceMail
         {
             StringBuilder accumulator = new StringBuilder(value: "app_vmf_msg_list");
 
-            SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
-                .AppendHttpQuery(parameter: new[]
+            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     ((type == MessageType.Voicemail) ? "1" : (type == MessageType.Fax) ? "2" : null).NotNull().Map(map:
                         v => KeyValuePair.Create(key: "boxType", value: v)
@@ -84,8 +84,8 @@ namespace Shared.Api.Requests.FaxVoiceMail
         {
             StringBuilder accumulator = new StringBuilder(value: "app_set_msg_state");
 
-            SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
-                .AppendHttpQuery(parameter: new[]
+            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "boxId",       value: boxId),
                     KeyValuePair.Create(key: "msgId",       value: messageId),
@@ -104,8 +104,8 @@ namespace Shared.Api.Requests.FaxVoiceMail
         {
             StringBuilder accumulator = new StringBuilder(value: "app_get_msg");
 
-            SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
-                .AppendHttpQuery(parameter: new[]
+            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "boxId",       value: boxId),
                     KeyValuePair.Create(key: "msgId",       value: messageId),
@@ -123,8 +123,8 @@ namespace Shared.Api.Requests.FaxVoiceMail
         {
             StringBuilder accumulator = new StringBuilder(value: "app_delete_msg");
 
-            SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
-                .AppendHttpQuery(parameter: new[]
+            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "boxId",       value: boxId),
                     KeyValuePair.Create(key: "msgId",       value: messageId),
@@ -139,7 +139,7 @@ namespace Shared.Api.Requests.FaxVoiceMail
             ISession session)
         {
             SessionRequest<Stream>  request = session.RequestAsync(
-                action: "app_vmf_mem_state"
+                command: "app_vmf_mem_state"
             );
 
             return request.Map(map: stream =>

@@ -15,9 +15,9 @@ namespace Shared.Api.Requests.Group
             ISession session
         )
         {
-            const String action = "app_group_logstate";
+            const String command = "app_group_logstate";
 
-            return session.RequestAsync(action: action).Map(map: stream =>
+            return session.RequestAsync(command: command).Map(map: stream =>
                 (stream?.LoadJson().Value as JsonArray)
                     ?.OfType<JsonObject>()
                     .Select(v => new JsonGroupEntry(value: v))
@@ -45,8 +45,8 @@ namespace Shared.Api.Requests.Group
 
             StringBuilder accumulator = new StringBuilder(value: "app_group_logchange");
 
-            String action = accumulator
-                .AppendHttpQuery(parameter: new[]
+            String command = accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "grpId", value: groupId).ToOptional(),
                     incomming.NotNull().Map(map:
@@ -58,7 +58,7 @@ namespace Shared.Api.Requests.Group
                 }.SelectIfSet().ToArray()).ToString();
 
             
-            SessionRequest<Stream>  request = session.RequestAsync(action: action);
+            SessionRequest<Stream>  request = session.RequestAsync(command: command);
 
             return request.Map(map: stream =>
                 stream?.LoadJson().Value is JsonObject v

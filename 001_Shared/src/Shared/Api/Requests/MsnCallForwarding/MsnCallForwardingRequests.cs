@@ -16,7 +16,7 @@ namespace Shared.Api.Requests.MsnCallForwarding
         )
         {
             SessionRequest<Stream>  request = session.RequestAsync(
-                action: "app_msn_aws_list"
+                command: "app_msn_aws_list"
             );
 
             return request.Map(map: stream =>
@@ -48,8 +48,8 @@ namespace Shared.Api.Requests.MsnCallForwarding
         {
             StringBuilder accumulator = new StringBuilder(value: "app_msn_aws_set");
 
-            SessionRequest<Stream>  request = session.RequestAsync(action: accumulator
-                .AppendHttpQuery(parameter: new[]
+            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+                .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "msnId",           value: msnId).ToOptional(),
                     ToString(value: type).Map(map:
