@@ -50,9 +50,9 @@ namespace Shared
                RequestPermissions(new string[] { Android.Manifest.Permission.CallPhone }, requestCallPhonePermissionRequestCode);
                     return false;
             }
-            string normalized_number = CallNumber.Normalize(number);
+            string normalizedNumber = CallNumber.Normalize(number);
 
-            Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + URLEncoder.Encode(normalized_number, "UTF-8"));
+            Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + URLEncoder.Encode(normalizedNumber, "UTF-8"));
             Intent intent = IntentChooser.CreateFilteredIntent(new Intent(Intent.ActionCall, uri), PackageManager, info => !m_ignoredDialPackageNames.Contains(info.PackageName));
             if (intent != null)
             {

@@ -15,10 +15,10 @@ namespace Shared.Api
 		/// <summary>
 		/// Initialises an instance of <see cref="SessionResponse"/>.
 		/// </summary>
-		/// <param name="successfull">Indicates if the request was successfully performed.</param>
-		public SessionResponse(bool successfull)
+		/// <param name="successful">Indicates if the request was successfully performed.</param>
+		public SessionResponse(bool successful)
 		{
-			Successful = successfull;
+			Successful = successful;
 		}
 	}
 

@@ -38,7 +38,7 @@ namespace Shared.Data
         public CachedCallDataRequests          CallDataRequests          => m_callDataRequestsEntry         .Entry.Value;
         public CachedFaxVoiceMailRequests      FaxVoiceMailRequests      => m_faxVoiceMailRequestsEntry     .Entry.Value;
         public CachedConfigurationRequests     ConfigurationRequests     => m_configurationRequestsEntry    .Entry.Value;
-        public CachedGroupRequests             GroupRequests             => m_groupReqeusts                 .Entry.Value;
+        public CachedGroupRequests             GroupRequests             => m_groupRequestsEntry           .Entry.Value;
 
         public CachedRequests(RelativePath folderPath)
         {
@@ -108,7 +108,7 @@ namespace Shared.Data
                     saver    : (requests, target) => requests.Save(target)
             );
 
-            m_groupReqeusts = new CachedRequestsEntry<CachedGroupRequests>(
+            m_groupRequestsEntry = new CachedRequestsEntry<CachedGroupRequests>(
                     path     : new RelativePath(m_folderPath, "GroupRequests").Path,
                     loader   : source  => CachedGroupRequests.Load(source),
                     supplier : () => new CachedGroupRequests(),
@@ -116,7 +116,7 @@ namespace Shared.Data
                     saver    : (requests, target) => requests.Save(target)
             );
 
-            m_entries = new ICachedRequestsEntry[] { m_msnCallForwardingRequestsEntry, m_phoneBookRequestsEntry, m_subscriberRequestsEntry, m_systemInfoRequestsEntry, m_systemConnectionsEntry, m_callDataRequestsEntry, m_faxVoiceMailRequestsEntry, m_configurationRequestsEntry, m_groupReqeusts };
+            m_entries = new ICachedRequestsEntry[] { m_msnCallForwardingRequestsEntry, m_phoneBookRequestsEntry, m_subscriberRequestsEntry, m_systemInfoRequestsEntry, m_systemConnectionsEntry, m_callDataRequestsEntry, m_faxVoiceMailRequestsEntry, m_configurationRequestsEntry, m_groupRequestsEntry };
         }
 
         public SessionRequest Update(bool all = false)
@@ -204,7 +204,7 @@ namespace Shared.Data
         private readonly        CachedRequestsEntry<CachedCallDataRequests>          m_callDataRequestsEntry;
         private readonly        CachedRequestsEntry<CachedFaxVoiceMailRequests>      m_faxVoiceMailRequestsEntry;
         private readonly        CachedRequestsEntry<CachedConfigurationRequests>     m_configurationRequestsEntry;
-        private readonly        CachedRequestsEntry<CachedGroupRequests>             m_groupReqeusts;
+        private readonly        CachedRequestsEntry<CachedGroupRequests>             m_groupRequestsEntry;
         private readonly        ICachedRequestsEntry[]                               m_entries;
     }
 }

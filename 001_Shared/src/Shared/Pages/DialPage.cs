@@ -141,9 +141,9 @@ namespace Shared.Pages
             phoneGrid.Children.Add(bottomGrid, 0, 3, phoneGrid.RowDefinitions.Count - 1, phoneGrid.RowDefinitions.Count);
         }
 
-        void AddBottomButton(Grid phoneGrid, int column, int row, int rowSpan, string icon, ICommand command)
+        void AddBottomButton(Grid grid, int column, int row, int rowSpan, string icon, ICommand command)
         {
-            var deleteButton = new Image
+            var button = new Image
             {
                 BackgroundColor = Color.Transparent,
                 Source = icon,
@@ -159,9 +159,9 @@ namespace Shared.Pages
                 }
             };
 
-            deleteButton.SetBinding(Image.OpacityProperty, new Binding(nameof(DialPageModel.Number), converter: new ValueConverter<string, double>((value) => string.IsNullOrWhiteSpace(value) ? 0.5 : 1.0)));
+            button.SetBinding(Image.OpacityProperty, new Binding(nameof(DialPageModel.Number), converter: new ValueConverter<string, double>((value) => string.IsNullOrWhiteSpace(value) ? 0.5 : 1.0)));
 
-            phoneGrid.Children.Add(deleteButton, column, column + 1, row, row + rowSpan);
+            grid.Children.Add(button, column, column + 1, row, row + rowSpan);
         }
 
         protected override bool OnBackButtonPressed()

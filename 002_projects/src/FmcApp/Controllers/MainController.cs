@@ -266,8 +266,8 @@ namespace FmcApp.Controllers
 		private void UpdateMainPageModel(MainPageModel pageModel)
 		{
 			UserInfo userInfo = m_properties.User;
-			var systemSettings = m_requests.SubscriberRequests.Settings;
-			var forwardings = systemSettings.Forwardings;
+			var subscriberSettings = m_requests.SubscriberRequests.Settings;
+			var forwardings = subscriberSettings.Forwardings;
 			var cft = forwardings[SubscriberCallForwardingType.Unconditional];
 			var cfp = forwardings[SubscriberCallForwardingType.Parallel];
 
@@ -291,8 +291,8 @@ namespace FmcApp.Controllers
 		private void ShowCallForwardingPage()
 		{
 			UserInfo userInfo = m_properties.User;
-			var systemSettings = m_requests.SubscriberRequests.Settings;
-			var forwardings = systemSettings.Forwardings;
+			var subscriberSettings = m_requests.SubscriberRequests.Settings;
+			var forwardings = subscriberSettings.Forwardings;
 			var cft = forwardings[SubscriberCallForwardingType.Unconditional];
 			var cfp = forwardings[SubscriberCallForwardingType.Parallel];
 

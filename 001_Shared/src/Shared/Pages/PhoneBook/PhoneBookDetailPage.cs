@@ -89,12 +89,12 @@ namespace Shared.Pages.PhoneBook
 						Label.TextProperty,
 						new Binding(nameof(PhoneBookNumber.Type), BindingMode.OneWay));
 
-					var callbackLabel = new Label
+					var numberLabel = new Label
 					{
 						HorizontalOptions = LayoutOptions.FillAndExpand,
 						VerticalOptions = LayoutOptions.Center
 					};
-					callbackLabel.SetBinding(
+					numberLabel.SetBinding(
 						Label.TextProperty, 
 						new Binding(nameof(PhoneBookNumber.CallNumber), BindingMode.OneWay));
 
@@ -127,7 +127,7 @@ namespace Shared.Pages.PhoneBook
 						Children =
 						{
 							label,
-							callbackLabel,
+							numberLabel,
 							callImage
 						}
 					}.ToCell(true);

@@ -182,11 +182,11 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
                                             response.Result.CopyTo(target);
                                     });
                             }
-                            foreach (var all in unusedFiles)
-                                FileUtils.TryDelete(Path.Combine(messageBox.DirectoryPath, all));
+                            foreach (var file in unusedFiles)
+                                FileUtils.TryDelete(Path.Combine(messageBox.DirectoryPath, file));
                         }
-                        foreach (var all in unusedBoxFolders)
-                            FileUtils.TryDeleteRecursive(Path.Combine(m_messageDirectoryPath.Path, all));
+                        foreach (var folder in unusedBoxFolders)
+                            FileUtils.TryDeleteRecursive(Path.Combine(m_messageDirectoryPath.Path, folder));
                     }
                     
                     return new SessionResponse(successful);
@@ -218,22 +218,22 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
 
         public static CachedFaxVoiceMailRequests Load(Stream source, string workingDirectory)
         {
-            var request = new CachedFaxVoiceMailRequests(default(RelativePath));
+            var result = new CachedFaxVoiceMailRequests(default(RelativePath));
             {
                 var state = (JsonState)RequestUtils.LoadJson(source).Cast<JsonObject>().Map(v => new JsonState(v));
                 if (state != null)
                 {
-                    request.m_storageInfo = (JsonFaxVoiceMailStorageInfo)state.StorageInfo;
-                    request.m_messageBoxes = state.MessageBoxes.OrDefault(Enumerable.Empty<JsonMessageBox>());
-                    request.m_messages.AddRange(state.Messages.OrDefault(Enumerable.Empty<JsonMessage>()));
-                    request.m_messageDirectoryPath = new RelativePath(workingDirectory, (string)state.MessageDirectory);
-                    request.m_pendingRequests.AddRange(state.PendingRequests.OrDefault(Enumerable.Empty<JsonPendingRequest>()));
+                    result.m_storageInfo = (JsonFaxVoiceMailStorageInfo)state.StorageInfo;
+                    result.m_messageBoxes = state.MessageBoxes.OrDefault(Enumerable.Empty<JsonMessageBox>());
+                    result.m_messages.AddRange(state.Messages.OrDefault(Enumerable.Empty<JsonMessage>()));
+                    result.m_messageDirectoryPath = new RelativePath(workingDirectory, (string)state.MessageDirectory);
+                    result.m_pendingRequests.AddRange(state.PendingRequests.OrDefault(Enumerable.Empty<JsonPendingRequest>()));
                     foreach (var messageId in state.LocalyRemovedMessages
                         .OrDefault(Enumerable.Empty<MessageId>()))
-                            request.m_localyRemovedMessages.Add(messageId);
+                            result.m_localyRemovedMessages.Add(messageId);
                 }
             }
-            return request;
+            return result;
         }
 
         private class JsonState

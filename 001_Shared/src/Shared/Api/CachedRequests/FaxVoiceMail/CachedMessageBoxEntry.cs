@@ -24,11 +24,11 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
 
 			if (messageDirectoryPath != null)
 			{
-				var messageId = Id.Value;
+				var boxId = Id.Value;
 
-				if (messageId != null)
+				if (boxId != null)
 				{
-					m_messageDirectoryName = messageId;
+					m_messageDirectoryName = boxId;
 					m_messageDirectoryPath = Path.Combine(messageDirectoryPath, m_messageDirectoryName);
 				}
 			}

@@ -126,17 +126,17 @@ namespace Shared.Api.CachedRequests.Group
 			if (incoming.HasValue)
 			{
 				json.Incomming = incoming.Value;
-				foreach (var method in entries)
+				foreach (var entry in entries)
 				{
-					method.Incomming = incoming.Value;
+					entry.Incomming = incoming.Value;
 				}
 			}
 			if (outgoing.HasValue)
 			{
 				json.Outgoing = outgoing.Value;
-				foreach (var method in entries)
+				foreach (var entry in entries)
 				{
-					method.Outgoing = outgoing.Value;
+					entry.Outgoing = outgoing.Value;
 				}
 			}
 

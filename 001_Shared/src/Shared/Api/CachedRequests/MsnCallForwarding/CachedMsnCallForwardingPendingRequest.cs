@@ -9,8 +9,8 @@ namespace Shared.Api.CachedRequests.MsnCallForwarding
         {
             public Optional<MsnCallForwardingType> Type
             {
-                get => Json.GetOptional(m_typeMapping, v => typeDeserializer.Value.GetOptional(v));
-                set => Json.SetOptionalString(m_typeMapping, value.Map(v => typeSerializer.Value.GetOptional(v)));
+                get => Json.GetOptional(typeMapping, v => typeDeserializer.Value.GetOptional(v));
+                set => Json.SetOptionalString(typeMapping, value.Map(v => typeSerializer.Value.GetOptional(v)));
             }
         }
     }

@@ -110,14 +110,14 @@ namespace Shared.Api.CachedRequests.MsnCallForwarding
         {
             public JsonObject Json { get; }
             public JsonPendingRequest(JsonObject value) { Json = value; }
-            private static readonly string m_msnMapping = "Msn";
+            private static readonly string msnMapping = "Msn";
             public Optional<string> Msn
             {
-                get => Json.GetOptionalString(m_msnMapping);
-                set => Json.SetOptionalString(m_msnMapping, value);
+                get => Json.GetOptionalString(msnMapping);
+                set => Json.SetOptionalString(msnMapping, value);
             }
 
-            private static readonly string m_typeMapping = "Type";
+            private static readonly string typeMapping = "Type";
             private static Deferred<Dictionary<string, MsnCallForwardingType>> typeDeserializer = Deferred.Create(() =>
                 new Dictionary<string, MsnCallForwardingType>
                 {
@@ -127,18 +127,18 @@ namespace Shared.Api.CachedRequests.MsnCallForwarding
                 });
             private static Deferred<Dictionary<MsnCallForwardingType, string>> typeSerializer = Deferred.Create(() => typeDeserializer.Value.Invert());
 
-            private static readonly string m_enabledMapping = "Enabled";
+            private static readonly string enabledMapping = "Enabled";
             public Optional<bool> Enabled
             {
-                get => Json.GetOptional(m_enabledMapping, ParseUtils.ParseBoolean);
-                set => Json.SetOptionalString(m_enabledMapping, value.Map(ParseUtils.ToString));
+                get => Json.GetOptional(enabledMapping, ParseUtils.ParseBoolean);
+                set => Json.SetOptionalString(enabledMapping, value.Map(ParseUtils.ToString));
             }
 
-            private static readonly string m_numberMapping = "Number";
+            private static readonly string numberMapping = "Number";
             public Optional<string> Number
             {
-                get => Json.GetOptionalString(m_numberMapping);
-                set => Json.SetOptionalString(m_numberMapping, value);
+                get => Json.GetOptionalString(numberMapping);
+                set => Json.SetOptionalString(numberMapping, value);
             }
         }
     }

@@ -14,13 +14,13 @@ namespace Shared.Api.Requests.Group
             Json = value;
         }
 
-        static readonly String successfulgMapping
+        static readonly String successfulMapping
             = "successful";
 
         public Optional<bool> Successful
         {
-            get => Json.GetOptionalBoolean(successfulgMapping);
-            set => Json.SetOptionalBoolean(successfulgMapping, value);
+            get => Json.GetOptionalBoolean(successfulMapping);
+            set => Json.SetOptionalBoolean(successfulMapping, value);
         }
 
         static readonly String incommingMapping
