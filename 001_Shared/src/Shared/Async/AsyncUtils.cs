@@ -363,11 +363,7 @@ namespace Shared.Async
         public CancellableAwaiter(CancellationToken cancellationToken)
         {
             m_cancellationRegistration = cancellationToken.Register(() => Signal(default(Optional<T>)));
-            OnCompleted(() =>
-            {
-                var m_cancellationRegistration = this.m_cancellationRegistration;
-                m_cancellationRegistration.Dispose();
-            });
+            OnCompleted(() => m_cancellationRegistration.Dispose());
         }
     }
 

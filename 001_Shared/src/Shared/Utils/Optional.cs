@@ -36,14 +36,12 @@ namespace Shared.Utils
 
         public Optional<V> Map<V>(Func<T, V> map)
         {
-            var value = this;
-            return value.IsSet ? new Optional<V>(map(value.Value)) : new Optional<V>();
+            return IsSet ? new Optional<V>(map(Value)) : new Optional<V>();
         }
 
         public Optional<V> Map<V>(Func<T, Optional<V>> map)
         {
-            var value = this;
-            return value.IsSet ? map(value.Value) : new Optional<V>();
+            return IsSet ? map(Value) : new Optional<V>();
         }
 
         public Optional<V> Cast<V>() => IsSet && (object)Value is V value ? new Optional<V>(value) : new Optional<V>();

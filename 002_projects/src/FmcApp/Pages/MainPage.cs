@@ -54,14 +54,14 @@ namespace FmcApp.Pages
                 return ViewUtils.ToCell(label);
             });
 
-            menu.ItemSelected += new EventHandler<SelectedItemChangedEventArgs>((s, a) => menu.SelectedItem = null);
-            menu.ItemTapped += new EventHandler<ItemTappedEventArgs>((s, a) =>
+            menu.ItemSelected += (s, a) => menu.SelectedItem = null;
+            menu.ItemTapped += (s, a) =>
             {
                 var item = (MenuItem)a.Item;
                 item.ExecuteCommand();
 
                 this.IsPresented = false;
-            });
+            };
 
             return menuPage;
         }

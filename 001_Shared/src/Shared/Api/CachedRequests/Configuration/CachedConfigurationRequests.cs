@@ -185,7 +185,7 @@ namespace Shared.Api.CachedRequests.Configuration
 			{
 				Configurations = m_configurations.ToOptional(),
 				Autoswitch = Autoswitch,
-				PendingRequests = (Optional<IEnumerable<JsonPendingRequest>>)m_pendingRequests
+				PendingRequests = m_pendingRequests
 			};
 
 			target.SaveJson(newJson.Json);

@@ -96,7 +96,7 @@ namespace Shared.Api.CachedRequests.Group
 					successful = groupsResponse.Successful;
 					if (successful)
 					{
-						m_groups = groupsResponse.Result!;
+						m_groups = groupsResponse.Result;
 					}
 				}
 				return successful ? new SessionResponse<bool>(all) : default;
@@ -155,9 +155,7 @@ namespace Shared.Api.CachedRequests.Group
 		{
 			var result = new CachedGroupRequests();
 
-			var jsonResult = RequestUtils.LoadJson(source);
-			var jsonObject = jsonResult.Cast<JsonObject>();
-			if ((JsonState)jsonObject.Map(v => new JsonState(v)) is {} json)
+			if ((JsonState)RequestUtils.LoadJson(source).Cast<JsonObject>().Map(v => new JsonState(v)) is {} json)
 			{
 				result.m_groups = json.Groups.OrDefault(result.m_groups);
 				result.m_pendingRequests.AddRange(json.PendingRequests.OrDefault(Enumerable.Empty<JsonPendingRequest>()));

@@ -32,7 +32,7 @@ namespace Shared.Api.Requests.Configuration
             {
                 JsonObject obj = stream == null ? null : RequestUtils.LoadJson(stream).Value as JsonObject;
                 string value = obj == null ? null : RequestUtils.GetOptionalString(obj, "autoswitch").Value;
-                return Optional.ToOptional(ParseUtils.ParseBoolean(value));
+                return ParseUtils.ParseBoolean(value);
             });
         }
 

@@ -13,15 +13,14 @@ namespace Shared.Api.Requests.PhoneBook
              ) =>
                 session.RequestAsync($"app_telefonbuch?catId={category}")
                        .Map(
-                            stream => (stream != null ? stream.LoadJson().Value : null) as JsonArray
-                               is JsonArray json
+                            stream => (stream != null ? stream.LoadJson().Value : null) is JsonArray json
                                ? json.OfType<JsonObject>().Select(v => new JsonPhoneBookEntry(v))
                                : null);
 
         public static SessionRequest<IEnumerable<JsonPhoneBookCategory>> RequestCategories(ISession session) =>
             session.RequestAsync("app_address_categories")
                    .Map(
-                        s => (s != null ? s.LoadJson().Value : null) as JsonArray is JsonArray json
+                        s => (s != null ? s.LoadJson().Value : null) is JsonArray json
                            ? json.OfType<JsonObject>().Select(v => new JsonPhoneBookCategory(v))
                            : null);
     }

@@ -15,7 +15,7 @@ namespace Shared.Api.Requests.Subscriber
         public static SessionRequest<JsonSubscriberSettings> RequestSettings(ISession session) =>
             session.RequestAsync("app_tn_get")
                    .Map(
-                        s => (s != null ? s.LoadJson().Value : null) as JsonObject is JsonObject json
+                        s => (s != null ? s.LoadJson().Value : null) is JsonObject json
                            ? new JsonSubscriberSettings(json)
                            : null);
 

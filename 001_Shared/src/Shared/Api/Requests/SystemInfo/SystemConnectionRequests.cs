@@ -8,7 +8,7 @@ namespace Shared.Api.Requests.SystemInfo
         public static SessionRequest<JsonSystemConnections> RequestSystemConnections(ISession session) =>
             session.RequestAsync("app_amt_list")
                    .Map(
-                        stream => (stream != null ? stream.LoadJson().Value : null) as JsonArray is JsonArray json
+                        stream => (stream != null ? stream.LoadJson().Value : null) is JsonArray json
                             ? new JsonSystemConnections(json)
                             : null);
     }

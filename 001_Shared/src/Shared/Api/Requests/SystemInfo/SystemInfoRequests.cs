@@ -8,7 +8,7 @@ namespace Shared.Api.Requests.SystemInfo
         public static SessionRequest<JsonSystemInfo> RequestInfo(ISession session) =>
             session.RequestAsync("app_about")
                    .Map(
-                        s => (s != null ? s.LoadJson().Value : null) as JsonObject is JsonObject json
+                        s => (s != null ? s.LoadJson().Value : null) is JsonObject json
                            ? new JsonSystemInfo(json)
                            : null);
     }
