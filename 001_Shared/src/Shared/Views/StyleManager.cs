@@ -586,7 +586,7 @@ namespace Shared.Views
                     new Setter
                     {
                         Property = Label.FontSizeProperty,
-                        Value = 13
+                        Value = SubtitleFontSize
                     },
                     new Setter
                     {

@@ -220,7 +220,7 @@ namespace FmcApp.Controllers
 					else warning = Translations.WarningConnectionFailed;
 				}
 			}
-			else if (!port.HasValue || port.Value < 0 || port.Value > 65535) warning = Translations.WarningInvalidPort;
+			else if (!port.HasValue || port.Value < IPEndPoint.MinPort || port.Value > IPEndPoint.MaxPort) warning = Translations.WarningInvalidPort;
 			else warning = Translations.WarningInvalidAddress;
 
 			if (warning is object) m_page.DisplayAlert(Translations.GeneralWarning, warning, Translations.GeneralOK);

@@ -38,7 +38,7 @@ namespace Shared.Pages.PhoneBook
 										formatted.Spans.Add(new Span
 										{
 											Text = formatted.Spans.Count > 0 ? "\n" + value[i] : value[i],
-											FontSize = formatted.Spans.Count > 0 ? 13 : 17
+											FontSize = formatted.Spans.Count > 0 ? StyleManager.SubtitleFontSize : StyleManager.LabelFontSize
 										});
 									}
 								}
