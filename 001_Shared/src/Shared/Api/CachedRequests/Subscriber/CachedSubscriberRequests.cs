@@ -54,9 +54,9 @@ namespace Shared.Api.CachedRequests.Subscriber
 
                         if (sessionRequest != null)
                         {
-                            var result2 = (SessionResponse<bool>)await sessionRequest.ToAwaitable(cancellationToken);
-                            successful = result2.Successful;
-                            result = result && result2.Result;
+                            var response = (SessionResponse<bool>)await sessionRequest.ToAwaitable(cancellationToken);
+                            successful = response.Successful;
+                            result = result && response.Result;
                         }
                     }
 
