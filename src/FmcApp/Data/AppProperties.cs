@@ -28,13 +28,13 @@ namespace FmcApp.Data
 			m_server = Deferred.Create(() =>
 			{
 				var workingDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-				var s = m_properties.GetOptional(serverMapping).Cast<string>().Map(RequestUtils.ParseJson<JsonObject>).Map(v => ServerInfo.FromJson(v, workingDirectory)).OrDefault(() => new ServerInfo());
-				s.Folder = new RelativePath(workingDirectory);
+				var server = m_properties.GetOptional(serverMapping).Cast<string>().Map(RequestUtils.ParseJson<JsonObject>).Map(v => ServerInfo.FromJson(v, workingDirectory)).OrDefault(() => new ServerInfo());
+				server.Folder = new RelativePath(workingDirectory);
 
-				if (s.Users.Count < 1) s.Users.Add(new UserInfo(s) { SaveCredentials = true });
-				if (!(s.User is object)) s.User = s.Users[0];
-				s.User.Folder = s.Folder;
-				return s;
+				if (server.Users.Count < 1) server.Users.Add(new UserInfo(server) { SaveCredentials = true });
+				if (!(server.User is object)) server.User = server.Users[0];
+				server.User.Folder = server.Folder;
+				return server;
 			});
 			m_licenseAccepted = Deferred.Create(() => m_properties.ContainsKey(licenseAcceptedMapping));
 			m_loggedIn = Deferred.Create(() => m_properties.ContainsKey(loggedInMapping));

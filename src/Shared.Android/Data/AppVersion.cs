@@ -3,7 +3,7 @@ using Android.Content;
 namespace Shared.Data
 {
     /// <summary>
-    /// To look up this app's versionr.
+    /// To look up this app's version.
     /// </summary>
     public static class AppVersion
     {

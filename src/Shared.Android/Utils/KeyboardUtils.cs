@@ -12,13 +12,13 @@ namespace Shared.Utils
     {
         public static void HideKeyboard()
         {
-            if (Xamarin.Forms.Forms.Context is Activity a &&
-                a.GetSystemService(Context.InputMethodService) is InputMethodManager im)
+            if (Xamarin.Forms.Forms.Context is Activity activity &&
+                activity.GetSystemService(Context.InputMethodService) is InputMethodManager inputMethodManager)
             {
-                var currentFocus = a.CurrentFocus;
+                var currentFocus = activity.CurrentFocus;
                 var windowToken = currentFocus?.WindowToken;
-                im.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
-                a.Window.DecorView.ClearFocus();
+                inputMethodManager.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
+                activity.Window.DecorView.ClearFocus();
             }
         }
     }

@@ -12,21 +12,21 @@ namespace Shared.Controllers
 	{
 		public static bool CheckFirmware(Page page, Optional<string> version, string minVersion)
 		{
-			bool needUpdate = !string.IsNullOrWhiteSpace((string)version);
-			var cleanVersion = needUpdate
+			bool supported = !string.IsNullOrWhiteSpace((string)version);
+			var cleanVersion = supported
 				? version.Value.Replace("Version ", "").Split(" -").FirstOrDefault()
 				: null;
 
-			needUpdate = !string.IsNullOrWhiteSpace(cleanVersion);
-			if (needUpdate && FirmwareChecker.CompareVersions(cleanVersion, minVersion) < 0)
+			supported = !string.IsNullOrWhiteSpace(cleanVersion);
+			if (supported && FirmwareChecker.CompareVersions(cleanVersion, minVersion) < 0)
 			{
-				needUpdate = false;
+				supported = false;
 
 				var message = string.Format(SharedTranslations.WarningLowFirmware, cleanVersion, minVersion);
 				page.DisplayAlert(SharedTranslations.GeneralWarning, message, SharedTranslations.GeneralOK);
 			}
 
-			return needUpdate;
+			return supported;
 		}
 	}
 }

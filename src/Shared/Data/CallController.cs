@@ -22,10 +22,10 @@ namespace Shared.Data
 
 		public void ShowFmcCall(string number, UserInfo user, CachedSubscriberCallForwarding parallelCall)
 		{
-			var originatingId = user.TryGetCallThrough(number);
-			if (originatingId != null && parallelCall.Enabled && !string.IsNullOrWhiteSpace(parallelCall.Number))
+			var callThrough = user.TryGetCallThrough(number);
+			if (callThrough != null && parallelCall.Enabled && !string.IsNullOrWhiteSpace(parallelCall.Number))
 			{
-				ShowMobileCall(originatingId);
+				ShowMobileCall(callThrough);
 			}
 			else
 			{

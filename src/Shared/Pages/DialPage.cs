@@ -34,7 +34,7 @@ namespace Shared.Pages
                     )
                 )
             );
-            var phoneGrid = new StackLayout
+            var dialLayout = new StackLayout
             {
                 Padding = new Thickness(gridPadding, gridVerticalPadding, gridPadding, gridPadding),
                 Spacing = gridVerticalPadding,
@@ -57,10 +57,10 @@ namespace Shared.Pages
             var columns = 3;
 
             for(var i = 0 ; i < rows; ++i)
-                ((Grid)phoneGrid.Children[1]).RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                ((Grid)dialLayout.Children[1]).RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 
             for (var i = 0; i < columns; ++i)
-                ((Grid)phoneGrid.Children[1]).ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                ((Grid)dialLayout.Children[1]).ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
             var numberIndex = 1;
 
@@ -88,15 +88,15 @@ namespace Shared.Pages
                         }
                     };
 
-                    ((Grid)phoneGrid.Children[1]).Children.Add(numberImage, column, row);
+                    ((Grid)dialLayout.Children[1]).Children.Add(numberImage, column, row);
 
                     numberIndex = ++numberIndex % 10;
                 }
             }
 
-            AddBottomButtons((Grid)phoneGrid.Children[1], numberLabel);
+            AddBottomButtons((Grid)dialLayout.Children[1], numberLabel);
 
-            Content = phoneGrid;
+            Content = dialLayout;
 
             ToolbarItem toolbarItem = new ToolbarItem { Icon = "cancel_icon" };
             toolbarItem.SetBinding(ToolbarItem.CommandProperty, nameof(DialPageModel.BackCommand));

@@ -83,9 +83,9 @@ namespace Shared.Utils
 
         public static void SetOptionalNumericBoolean<K>(this IDictionary<K, JsonValue> instance, K key, Optional<bool> value) => instance.SetOptional(key, value.Map(b => new JsonPrimitive(b ? 1 : 0)));
 
-        public static void SetOptionalInt<K>(this IDictionary<K, JsonValue> instance, K key, Optional<int> value) => instance.SetOptional(key, value.Map(b => new JsonPrimitive(b)));
+        public static void SetOptionalInt<K>(this IDictionary<K, JsonValue> instance, K key, Optional<int> value) => instance.SetOptional(key, value.Map(v => new JsonPrimitive(v)));
 
-        public static void SetOptionalLong<K>(this IDictionary<K, JsonValue> instance, K key, Optional<long> value) => instance.SetOptional(key, value.Map(b => new JsonPrimitive(b)));
+        public static void SetOptionalLong<K>(this IDictionary<K, JsonValue> instance, K key, Optional<long> value) => instance.SetOptional(key, value.Map(v => new JsonPrimitive(v)));
 
         // Plain forms of the extension methods above, for callers importing this class with `using static`
         // (which brings no extension method into scope).

@@ -113,16 +113,16 @@ namespace Shared.Utils
 
             for (var i = 0; i < formatArgs.Count; i++)
             {
-                var lastIndex = formatArgs[i].Index - startIndex;
+                var textLength = formatArgs[i].Index - startIndex;
 
-                if (lastIndex > 0)
+                if (textLength > 0)
                 {
                     formatted.Spans.Add(
                         new Span
                         {
                             Text = format.Substring(
                                 startIndex,
-                                lastIndex
+                                textLength
                             )
                         }
                     );
@@ -134,14 +134,14 @@ namespace Shared.Utils
                 startIndex = formatArgs[i].Index + formatArgs[i].Length;
             }
 
-            var endIndex = format.Length - startIndex;
+            var restLength = format.Length - startIndex;
 
-            if (endIndex > 0)
+            if (restLength > 0)
             {
                 formatted.Spans.Add(
                     new Span
                     {
-                        Text = format.Substring(startIndex, endIndex)
+                        Text = format.Substring(startIndex, restLength)
                     }
                 );
             }

@@ -38,7 +38,7 @@ namespace Shared.Pages.PhoneBook
 					Converter = new ValueConverter<string[], FormattedString>(value =>
 					{
 						var formatted = new FormattedString();
-						var title = new[]
+						var titles = new[]
 						{
 							SharedTranslations.PhoneBookTitleSurname,
 							SharedTranslations.PhoneBookTitleGivenName,
@@ -50,7 +50,7 @@ namespace Shared.Pages.PhoneBook
 							{
 								formatted.Spans.Add(new Span
 								{
-									Text = (formatted.Spans.Count > 0 ? "\n\n" : "") + title[i] + ": ",
+									Text = (formatted.Spans.Count > 0 ? "\n\n" : "") + titles[i] + ": ",
 									TextColor = StyleManager.ThemeColor
 								});
 								formatted.Spans.Add(new Span

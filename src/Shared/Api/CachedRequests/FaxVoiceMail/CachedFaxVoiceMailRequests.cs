@@ -476,12 +476,12 @@ namespace Shared.Api.CachedRequests.FaxVoiceMail
 
             public static Optional<MessageId> FromJson(JsonValue value)
             {
-                var valueInstance = value as JsonArray;
-                if (valueInstance != null && valueInstance.Count >= 2)
+                var array = value as JsonArray;
+                if (array != null && array.Count >= 2)
                     return new MessageId()
                     {
-                        Id = RequestUtils.ToString(valueInstance[0]),
-                        BoxId = RequestUtils.ToString(valueInstance[1])
+                        Id = RequestUtils.ToString(array[0]),
+                        BoxId = RequestUtils.ToString(array[1])
                     };
                 return default(Optional<MessageId>);
             }
