@@ -187,7 +187,7 @@ namespace FmcApp.Controllers
 		{
 			string warning = null;
 
-			var port = (int?)ParseUtils.ParseInt(pageModel.Port).Map(v => (int?)v);
+			var port = ParseUtils.ParseInt(pageModel.Port).ToNullable();
 			var host = pageModel.Host.ReplaceNullOrWhitespace(null);
 
 			var uri = ServerInfo.TryGetUri(host, port);

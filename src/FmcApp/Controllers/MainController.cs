@@ -342,7 +342,6 @@ namespace FmcApp.Controllers
 
 		private void UpdateCallForwardings(CallForwardingPageModel model)
 		{
-			UserInfo userInfo = m_properties.User;
 			CachedSubscriberRequests subscriberRequests = m_requests.SubscriberRequests;
 
 			if (!model.CallForwarding)

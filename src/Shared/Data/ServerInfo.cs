@@ -81,7 +81,7 @@ namespace Shared.Data
             var server = new ServerInfo();
             var state = new JsonState(value, server, workingDirectory);
             server.Host = (string)state.Host;
-            server.Port = (int?)state.Port.Map(v => new int?(v));
+            server.Port = state.Port.ToNullable();
             server.Name = (string)state.Name;
             server.PbxName = (string)state.PbxName;
             server.Users.AddRange(state.Users.OrDefault(Enumerable.Empty<UserInfo>()));

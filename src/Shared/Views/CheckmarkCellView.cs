@@ -56,7 +56,7 @@ namespace Shared.Views
 				l_checkmarkImage.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("Content", BindingMode.OneWay));
 				Children.Add(l_checkmarkImage, 1, 0);
 
-				m_subtitleObserver = new Bindable<string>(new Binding("Parent.Subtitle", BindingMode.OneWay, null, null, null, this), CreateSubtitleLabel);
+				m_subtitleObserver = new Bindable<string>(new Binding("Parent.Subtitle", BindingMode.OneWay, source: this), CreateSubtitleLabel);
 			}
 
 			private void CreateSubtitleLabel(Bindable<string> instance, string oldValue, string newValue)

@@ -25,7 +25,7 @@ namespace Shared.Api.CachedRequests.CallData
         {
             return SessionRequest.Create(async cancellationToken =>
             {
-                SessionResponse<IEnumerable<JsonCallDataEntry>> result = (SessionResponse<IEnumerable<JsonCallDataEntry>>)await CallDataRequests.RequestDataList(session, null, null).ToAwaitable(cancellationToken);
+                var result = (SessionResponse<IEnumerable<JsonCallDataEntry>>)await CallDataRequests.RequestDataList(session, null, null).ToAwaitable(cancellationToken);
 
                 if (result.Successful)
                 {

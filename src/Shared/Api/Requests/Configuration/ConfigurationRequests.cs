@@ -12,9 +12,7 @@ namespace Shared.Api.Requests.Configuration
     {
         public static SessionRequest<IEnumerable<JsonConfigurationEntry>> RequestConfigurations(ISession session)
         {
-            string baseAddress = "app_konfig_get?configs";
-
-            return session.RequestAsync(baseAddress).Map(stream =>
+            return session.RequestAsync("app_konfig_get?configs").Map(stream =>
             {
                 JsonArray array = stream == null ? null : RequestUtils.LoadJson(stream).Value as JsonArray;
                 if (array == null)
@@ -26,9 +24,7 @@ namespace Shared.Api.Requests.Configuration
 
         public static SessionRequest<Optional<bool>> RequestAutoswitch(ISession session)
         {
-            string baseAddress = "app_konfig_get?autoswitch";
-
-            return session.RequestAsync(baseAddress).Map(stream =>
+            return session.RequestAsync("app_konfig_get?autoswitch").Map(stream =>
             {
                 JsonObject obj = stream == null ? null : RequestUtils.LoadJson(stream).Value as JsonObject;
                 string value = obj == null ? null : RequestUtils.GetOptionalString(obj, "autoswitch").Value;

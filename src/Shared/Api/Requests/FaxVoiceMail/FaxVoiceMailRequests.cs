@@ -104,15 +104,13 @@ namespace Shared.Api.Requests.FaxVoiceMail
         {
             StringBuilder accumulator = new StringBuilder(value: "app_get_msg");
 
-            SessionRequest<Stream>  request = session.RequestAsync(command: accumulator
+            return session.RequestAsync(command: accumulator
                 .AppendHttpQuery(parameters: new[]
                 {
                     KeyValuePair.Create(key: "boxId",       value: boxId),
                     KeyValuePair.Create(key: "msgId",       value: messageId),
                 }).ToString()
             );
-
-            return request;
         }
 
         public static SessionRequest<Boolean> RequestDeleteMessage(
