@@ -5,10 +5,10 @@ using Pbx;
 namespace FmcApp.Tests
 {
 	/// <summary>
-	/// The main page's jobs from the stand-in phone against the stand-in PBX: status, settings, synchronize, system contacts, phone contacts.
+	/// What the main page does, from the stand-in phone against the stand-in PBX: status, settings, synchronize, system contacts, phone contacts.
 	/// </summary>
 	[Collection("App")]
-	public sealed class MainJobsTests
+	public sealed class MainPageTests
 	{
 		// Logs in and waits until the first synchronization is over; gives the main page.
 		static string LogIn(PhoneSession session, string user = "alice", string password = "secret1")

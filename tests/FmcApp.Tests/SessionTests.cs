@@ -7,11 +7,11 @@ using Pbx;
 namespace FmcApp.Tests
 {
 	/// <summary>
-	/// The app's session jobs from the stand-in phone against the stand-in PBX: texts, dial pad, calls asked by other apps, logout and reset,
+	/// What the app does in a session, from the stand-in phone against the stand-in PBX: texts, dial pad, calls asked by other apps, logout and reset,
 	/// app info, resume, restart while logged in, dialing on Android.
 	/// </summary>
 	[Collection("App")]
-	public sealed class SessionJobsTests
+	public sealed class SessionTests
 	{
 		// the call-through dial string of SetUpCallThrough for a number, as the dialer gets it
 		static string CallThrough(string number) => "calling tel:%2B49301234%2C4711*%2C" + number + " (+49301234,4711*," + number + ") with Phone";
