@@ -205,7 +205,7 @@ Actions (on|off may be 1|0):
 			}
 			var view = new PDFWebView { Uri = message.FilePath };
 			new Viewer().Show(new ContentPage { Title = message.FileName, Content = view });
-			var control = (Android.StandIn.Renderers.For(view) as WebViewRenderer)?.Control;
+			var control = (Platform.GetRenderer(view) as WebViewRenderer)?.Control;
 			Console.WriteLine($"PDFWebView: {(control == null ? "no renderer" : "its renderer loaded " + control.Url)}");
 		}
 
@@ -255,10 +255,10 @@ Actions (on|off may be 1|0):
 			var configurations = r.ConfigurationRequests;
 			Console.WriteLine("  Configurations: " + string.Join(", ", configurations.Configurations.Select(c => $"{S(c.Id)} {S(c.Name)}{(c.Enabled == true ? " (current)" : "")}"))
 				+ $"; autoswitch {S<bool>(configurations.Autoswitch)}");
-			var pending = new[] { ("MSN", r.MsnCallForwardingRequests.HasPendingRequests), ("subscriber", r.SubscriberRequests.HasPendingRequests), ("configuration", r.ConfigurationRequests.HasPendingRequests), ("group", r.GroupRequests.HasPendingRequests) };
-			if (pending.Any(p => p.Item2))
+			var pending = new (string Name, bool Pending)[] { ("MSN", r.MsnCallForwardingRequests.HasPendingRequests), ("subscriber", r.SubscriberRequests.HasPendingRequests), ("configuration", r.ConfigurationRequests.HasPendingRequests), ("group", r.GroupRequests.HasPendingRequests) };
+			if (pending.Any(p => p.Pending))
 			{
-				Console.WriteLine("  Pending changes: " + string.Join(", ", pending.Where(p => p.Item2).Select(p => p.Item1)));
+				Console.WriteLine("  Pending changes: " + string.Join(", ", pending.Where(p => p.Pending).Select(p => p.Name)));
 			}
 		}
 

@@ -96,6 +96,16 @@ namespace Xamarin.Forms.Platform.Android
 		}
 	}
 
+	/// <summary>The renderers made for the elements shown.</summary>
+	public static class Platform
+	{
+		/// <summary>The renderer made for <paramref name="element"/>, or null.</summary>
+		public static global::Android.Views.View GetRenderer(VisualElement element)
+		{
+			return Renderers.s_made.TryGetValue(element, out var renderer) ? renderer : null;
+		}
+	}
+
 	/// <summary>The activity that hosts a Xamarin.Forms application.</summary>
 	public class FormsAppCompatActivity : global::Android.Support.V7.App.AppCompatActivity
 	{
@@ -160,18 +170,12 @@ namespace Android.StandIn
 	{
 		static List<Xamarin.Forms.ExportRendererAttribute> s_exports;
 		static bool s_following;
-		static readonly ConditionalWeakTable<Xamarin.Forms.Element, global::Android.Views.View> s_made = new ConditionalWeakTable<Xamarin.Forms.Element, global::Android.Views.View>();
-
-		/// <summary>The renderer made for <paramref name="element"/>, or null.</summary>
-		public static global::Android.Views.View For(Xamarin.Forms.Element element)
-		{
-			return s_made.TryGetValue(element, out var renderer) ? renderer : null;
-		}
+		internal static readonly ConditionalWeakTable<Xamarin.Forms.Element, global::Android.Views.View> s_made = new ConditionalWeakTable<Xamarin.Forms.Element, global::Android.Views.View>();
 
 		/// <summary>The font asset of a navigation page's title view, or null.</summary>
-		public static string TitleFont(Xamarin.Forms.Element navigationPage)
+		public static string TitleFont(Xamarin.Forms.VisualElement navigationPage)
 		{
-			return For(navigationPage) is global::Android.Views.ViewGroup renderer && renderer.ChildCount > 0
+			return Xamarin.Forms.Platform.Android.Platform.GetRenderer(navigationPage) is global::Android.Views.ViewGroup renderer && renderer.ChildCount > 0
 				&& renderer.GetChildAt(0) is global::Android.Support.V7.Widget.Toolbar toolbar && toolbar.ChildCount > 0
 				&& toolbar.GetChildAt(0) is global::Android.Widget.TextView title ? title.Typeface?.AssetName : null;
 		}

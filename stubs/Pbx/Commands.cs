@@ -15,8 +15,6 @@ namespace Pbx
 	{
 		private static readonly JsonSerializerOptions m_jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		private static readonly DateTime m_epoch = new DateTime(1970, 1, 1);
-
 		/// <summary>Runs a command for a user (null for app_about); returns null for an unknown command.</summary>
 		public static PbxReply Execute(PbxState state, PbxUser user, string command, Dictionary<string, string> query)
 		{
@@ -201,7 +199,7 @@ namespace Pbx
 			["extname"] = m.CallerName, ["extrufnr"] = m.CallerNumber, ["intrufnr"] = box.Number, ["amtname"] = m.LineName,
 			["msgdate"] = Text(m.Date, "dd.MM.yy"), ["msgtime"] = Text(m.Date, "HH:mm:ss"), ["msglengh"] = m.Length,
 			["msgFaxResult"] = m.FaxResult, ["msgFaxJobState"] = m.FaxJobState, ["msgFaxSendPages"] = box.Fax ? m.Length : "0",
-			["msgarchived"] = Flag(m.Archived), ["msgdatelong"] = (long)(m.Date - m_epoch).TotalSeconds, ["msgisoutgoing"] = Flag(m.Outgoing),
+			["msgarchived"] = Flag(m.Archived), ["msgdatelong"] = (long)(m.Date - DateTime.UnixEpoch).TotalSeconds, ["msgisoutgoing"] = Flag(m.Outgoing),
 			["msgdeleted"] = Flag(m.Deleted), ["msgfilelen"] = MessageFile(m, box).Length.ToString(CultureInfo.InvariantCulture), ["isnewmsg"] = Flag(m.IsNew),
 		};
 

@@ -255,7 +255,7 @@ namespace FmcApp.Tests
 
 			var view = new PDFWebView { Uri = files["601"] };
 			new PbxSync.Program.Viewer().Show(new ContentPage { Content = view });
-			var control = ((WebViewRenderer)Renderers.For(view)).Control;
+			var control = ((WebViewRenderer)Platform.GetRenderer(view)).Control;
 			Assert.Equal("file:///android_asset/pdfjs/web/viewer.html?file=file:///" + WebUtility.UrlEncode(files["601"]), control.Url);
 			Assert.True(control.Settings.AllowUniversalAccessFromFileURLs);
 		}
