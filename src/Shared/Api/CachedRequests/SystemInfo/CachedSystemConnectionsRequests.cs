@@ -17,10 +17,10 @@ namespace Shared.Api.CachedRequests.SystemInfo
 
         public SessionRequest Update(ISession session)
         {
-            return SessionRequest.Create(cancellationToken => UpdateEx(session, cancellationToken));
+            return SessionRequest.Create(cancellationToken => UpdateAsync(session, cancellationToken));
         }
 
-        private async Task<SessionResponse> UpdateEx(ISession session, CancellationToken cancellationToken)
+        private async Task<SessionResponse> UpdateAsync(ISession session, CancellationToken cancellationToken)
         {
             SessionResponse<JsonSystemConnections> response =
                 await SystemConnectionRequests.RequestSystemConnections(session)

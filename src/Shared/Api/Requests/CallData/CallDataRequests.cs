@@ -11,8 +11,7 @@ namespace Shared.Api.Requests.CallData
     {
         public static SessionRequest<IEnumerable<JsonCallDataEntry>> RequestDataList(ISession session, int? limit = null, int? offset = null)
         {
-            string baseAddress = "app_gespr_list";
-            string address = StringUtils.AppendHttpQuery(new StringBuilder(baseAddress), Optional.SelectIfSet(new[]
+            string address = StringUtils.AppendHttpQuery(new StringBuilder("app_gespr_list"), Optional.SelectIfSet(new[]
             {
                 Optional.NotNull(limit).Map(v => KeyValuePair.Create("limit", v.ToString())),
                 Optional.NotNull(offset).Map(v => KeyValuePair.Create("offset", v.ToString())),

@@ -37,8 +37,7 @@ namespace Shared.Api.Requests.Configuration
             if (configurationId == null && !autoswitch.HasValue)
                 return new SessionRequest<bool>(Task.FromResult(new SessionResponse<bool>(true)));
 
-            string baseAddress = "app_konfig_set";
-            string address = StringUtils.AppendHttpQuery(new StringBuilder(baseAddress), Optional.SelectIfSet(new[]
+            string address = StringUtils.AppendHttpQuery(new StringBuilder("app_konfig_set"), Optional.SelectIfSet(new[]
             {
                 Optional.NotNull(configurationId).Map(v => KeyValuePair.Create("configId", v)),
                 Optional.NotNull(autoswitch).Map(v => KeyValuePair.Create("autoswitch", RequestUtils.ToNumericString(v))),

@@ -15,9 +15,7 @@ namespace Shared.Api.Requests.Group
             ISession session
         )
         {
-            const String command = "app_group_logstate";
-
-            return session.RequestAsync(command: command).Map(map: stream =>
+            return session.RequestAsync(command: "app_group_logstate").Map(map: stream =>
                 (stream?.LoadJson().Value as JsonArray)
                     ?.OfType<JsonObject>()
                     .Select(v => new JsonGroupEntry(value: v))
