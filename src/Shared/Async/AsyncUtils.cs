@@ -208,17 +208,17 @@ namespace Shared.Async
         /// </summary>
         public void Signal(Action resultProvider)
         {
-            bool state = false;
+            bool signaled = false;
             lock (m_instanceLock)
             {
                 if (!IsCompleted)
                 {
                     m_resultProvider = resultProvider;
                     IsCompleted = true;
-                    state = true;
+                    signaled = true;
                 }
             }
-            if (state)
+            if (signaled)
             {
                 foreach (var continuation in m_continuations ?? Enumerable.Empty<Action>())
                 {
@@ -239,11 +239,11 @@ namespace Shared.Async
         }
         public void OnCompleted(Action continuation)
         {
-            bool state;
+            bool completed;
             lock (m_instanceLock)
             {
-                state = IsCompleted;
-                if (!state)
+                completed = IsCompleted;
+                if (!completed)
                 {
                     if (m_continuations == null)
                     {
@@ -252,7 +252,7 @@ namespace Shared.Async
                     m_continuations.Add(continuation);
                 }
             }
-            if (state)
+            if (completed)
             {
                 continuation();
             }
@@ -285,17 +285,17 @@ namespace Shared.Async
         /// </summary>
         public void Signal(Func<T> resultProvider)
         {
-            bool state = false;
+            bool signaled = false;
             lock (m_instanceLock)
             {
                 if (!IsCompleted)
                 {
                     m_resultProvider = resultProvider;
                     IsCompleted = true;
-                    state = true;
+                    signaled = true;
                 }
             }
-            if (state)
+            if (signaled)
             {
                 foreach (var continuation in m_continuations ?? Enumerable.Empty<Action>())
                 {
@@ -313,11 +313,11 @@ namespace Shared.Async
         }
         public void OnCompleted(Action continuation)
         {
-            bool state;
+            bool completed;
             lock (m_instanceLock)
             {
-                state = IsCompleted;
-                if (!state)
+                completed = IsCompleted;
+                if (!completed)
                 {
                     if (m_continuations == null)
                     {
@@ -326,7 +326,7 @@ namespace Shared.Async
                     m_continuations.Add(continuation);
                 }
             }
-            if (state)
+            if (completed)
             {
                 continuation();
             }

@@ -67,8 +67,7 @@ namespace Shared.Data
         /// </summary>
         public JsonObject ToJson()
         {
-            var json = new JsonObject();
-            var state = new JsonState(json, this, Folder.WorkingDirectory) { Host = NotNull(Host), Port = ToOptional(Port), Name = NotNull(Name), PbxName = NotNull(PbxName), Users = NotEmpty<IEnumerable<UserInfo>>(Users) };
+            var state = new JsonState(new JsonObject(), this, Folder.WorkingDirectory) { Host = NotNull(Host), Port = ToOptional(Port), Name = NotNull(Name), PbxName = NotNull(PbxName), Users = NotEmpty<IEnumerable<UserInfo>>(Users) };
             state.UserIndex = ToOptional(Users.IndexOf(User)).If(i => i >= 0);
             state.Folder = NotNull(Folder.Subpath);
             return state.Json;

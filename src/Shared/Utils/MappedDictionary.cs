@@ -26,33 +26,33 @@ namespace Shared.Utils
     /// <typeparam name="T">Mapped value type</typeparam>
     internal class MappedDictionary<K, V, T> : IReadOnlyDictionary<K, T>
     {
-        private readonly IReadOnlyDictionary<K, V> m_instance;
+        private readonly IReadOnlyDictionary<K, V> m_source;
         private readonly Func<V, T> m_mapping;
 
-        public T this[K key] => m_mapping(m_instance[key]);
+        public T this[K key] => m_mapping(m_source[key]);
 
-        public IEnumerable<K> Keys => m_instance.Keys;
+        public IEnumerable<K> Keys => m_source.Keys;
 
-        public IEnumerable<T> Values => m_instance.Values.Select(m_mapping);
+        public IEnumerable<T> Values => m_source.Values.Select(m_mapping);
 
-        public int Count => m_instance.Count;
+        public int Count => m_source.Count;
 
         public MappedDictionary(
             IReadOnlyDictionary<K, V> dictionary,
             Func<V, T> mapping)
         {
-            m_instance = dictionary;
+            m_source = dictionary;
             m_mapping = mapping;
         }
 
-        public bool ContainsKey(K key) => m_instance.ContainsKey(key);
+        public bool ContainsKey(K key) => m_source.ContainsKey(key);
 
         public IEnumerator<KeyValuePair<K, T>> GetEnumerator() =>
-            m_instance.Select(e => KeyValuePair.Create(e.Key, m_mapping(e.Value))).GetEnumerator();
+            m_source.Select(e => KeyValuePair.Create(e.Key, m_mapping(e.Value))).GetEnumerator();
 
         public bool TryGetValue(K key, out T value)
         {
-            if (m_instance.TryGetValue(key, out V val))
+            if (m_source.TryGetValue(key, out V val))
             {
                 value = m_mapping(val);
                 return true;

@@ -19,22 +19,21 @@ namespace Shared.Utils
 
         public static void FixLineFeed(Type translations, ResourceManager resourceManager)
         {
-            var fixLineFeedResourceManager = new FixLineFeedResourceManager(resourceManager);
-            translations.GetField("resourceMan", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, fixLineFeedResourceManager);
+            translations.GetField("resourceMan", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new FixLineFeedResourceManager(resourceManager));
         }
 
         sealed class FixLineFeedResourceManager : ResourceManager
         {
-            readonly ResourceManager m_instance;
+            readonly ResourceManager m_resourceManager;
 
-            public FixLineFeedResourceManager(ResourceManager instance)
+            public FixLineFeedResourceManager(ResourceManager resourceManager)
             {
-                m_instance = instance;
+                m_resourceManager = resourceManager;
             }
 
             public override string GetString(string name, CultureInfo culture)
             {
-                return m_instance.GetString(name, culture)?
+                return m_resourceManager.GetString(name, culture)?
                     .Replace("\\n", "\n")
                     .Replace("\\", "");
             }

@@ -197,7 +197,7 @@ namespace Shared.Views
                 }
             };
 
-            var toolbarSeperatorStyle = new Style(typeof(Seperator))
+            var seperatorStyle = new Style(typeof(Seperator))
             {
                 Setters =
                 {
@@ -327,7 +327,7 @@ namespace Shared.Views
             DefaultStyles = new Dictionary<Type, Style>
             {
                 [typeof(ListView)] = listViewStyle,
-                [typeof(Seperator)] = toolbarSeperatorStyle,
+                [typeof(Seperator)] = seperatorStyle,
                 [typeof(ItemsView)] = new Style(typeof(ItemsView))
                 {
                     Setters =

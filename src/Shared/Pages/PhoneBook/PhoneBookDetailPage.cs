@@ -130,7 +130,7 @@ namespace Shared.Pages.PhoneBook
 							numberLabel,
 							callImage
 						}
-					}.ToCell(true);
+					}.ToCell();
 				}),
 				Header = new StackLayout
 				{

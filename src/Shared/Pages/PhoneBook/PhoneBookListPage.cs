@@ -49,7 +49,7 @@ namespace Shared.Pages.PhoneBook
 					var grid = new Grid();
 					grid.Children.Add(nameLabel, 0, 0);
 
-					return grid.ToCell(true);
+					return grid.ToCell();
 				})
 			};
 
@@ -60,7 +60,7 @@ namespace Shared.Pages.PhoneBook
 			{
 				if (e.Item is PhoneBookEntry entry)
 				{
-					entry.SelectCommand.TryExecute(null);
+					entry.SelectCommand.TryExecute();
 				}
 			};
 			list.ItemSelected += (s, e) => list.SelectedItem = null;
