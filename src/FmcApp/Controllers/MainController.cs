@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Json;
 using System.Windows.Input;
@@ -268,13 +267,13 @@ namespace FmcApp.Controllers
 			UserInfo userInfo = m_properties.User;
 			var subscriberSettings = m_requests.SubscriberRequests.Settings;
 			var forwardings = subscriberSettings.Forwardings;
-			var cft = forwardings[SubscriberCallForwardingType.Unconditional];
-			var cfp = forwardings[SubscriberCallForwardingType.Parallel];
+			var unconditional = forwardings[SubscriberCallForwardingType.Unconditional];
+			var parallel = forwardings[SubscriberCallForwardingType.Parallel];
 
-			pageModel.CallForwarding = cft.Enabled;
-			pageModel.CallForwardingNumber = cft.Number;
-			pageModel.ParallelCall = cfp.Enabled;
-			pageModel.ParallelCallNumber = cfp.Number;
+			pageModel.CallForwarding = unconditional.Enabled;
+			pageModel.CallForwardingNumber = unconditional.Number;
+			pageModel.ParallelCall = parallel.Enabled;
+			pageModel.ParallelCallNumber = parallel.Number;
 
 			pageModel.Username = userInfo.UserName;
 			pageModel.Connected = SyncStatus;
@@ -293,14 +292,14 @@ namespace FmcApp.Controllers
 			UserInfo userInfo = m_properties.User;
 			var subscriberSettings = m_requests.SubscriberRequests.Settings;
 			var forwardings = subscriberSettings.Forwardings;
-			var cft = forwardings[SubscriberCallForwardingType.Unconditional];
-			var cfp = forwardings[SubscriberCallForwardingType.Parallel];
+			var unconditional = forwardings[SubscriberCallForwardingType.Unconditional];
+			var parallel = forwardings[SubscriberCallForwardingType.Parallel];
 
 			CallForwardingPageModel pageModel = new CallForwardingPageModel
 			{
-				CallForwarding = cft.Enabled,
-				ParallelCall = cfp.Enabled,
-				TargetNumber = cfp.Enabled && !cft.Enabled ? cfp.Number : cft.Number,
+				CallForwarding = unconditional.Enabled,
+				ParallelCall = parallel.Enabled,
+				TargetNumber = parallel.Enabled && !unconditional.Enabled ? parallel.Number : unconditional.Number,
 				CallThroughNumber = userInfo.CallThroughNumber,
 				Pin = userInfo.Pin
 			};
@@ -319,10 +318,10 @@ namespace FmcApp.Controllers
 					UpdateMainPageModel((MainPageModel) m_page.BindingContext);
 				}
 			});
-			pageModel.PropertyChanged += (s, param) =>
+			pageModel.PropertyChanged += (sender, e) =>
 			{
 				hasChanges = true;
-				switch (param.PropertyName)
+				switch (e.PropertyName)
 				{
 					case nameof(CallForwardingPageModel.CallForwarding):
 						pageModel.ParallelCall = pageModel.ParallelCall && !pageModel.CallForwarding;
@@ -346,7 +345,7 @@ namespace FmcApp.Controllers
 
 			if (!model.CallForwarding)
 			{
-				foreach (SubscriberCallForwardingType type in Enum.GetValues(typeof(SubscriberCallForwardingType)).Cast<SubscriberCallForwardingType>())
+				foreach (SubscriberCallForwardingType type in Enum.GetValues(typeof(SubscriberCallForwardingType)))
 				{
 					if (type != SubscriberCallForwardingType.Parallel)
 					{

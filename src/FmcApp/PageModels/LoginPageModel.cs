@@ -9,7 +9,7 @@ namespace FmcApp.PageModels
     internal class LoginPageModel : ViewModel
     {
         private ICommand m_loginCommand;
-        private string m_system;
+        private string m_pbxName;
         private string m_username;
         private string m_password;
         private bool m_saveCredentials;
@@ -37,11 +37,11 @@ namespace FmcApp.PageModels
         {
             get
             {
-                return m_system;
+                return m_pbxName;
             }
             set
             {
-                SetProperty(ref m_system, value);
+                SetProperty(ref m_pbxName, value);
             }
         }
 

@@ -81,7 +81,7 @@ namespace FmcApp.Pages
 				if (pageModel != null) {
 					var command = pageModel.OKCommand;
 					if (command != null)
-						CommandUtils.TryExecute (command, null);
+						CommandUtils.TryExecute (command);
 				}
 			}
 

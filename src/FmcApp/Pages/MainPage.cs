@@ -136,11 +136,11 @@ namespace FmcApp.Pages
                 })
             });
 
-            var cfLabel = new Label
+            var callForwardingLabel = new Label
             {
                 Margin = StyleManager.ContentTopMargin
             };
-            cfLabel.SetBinding(Label.FormattedTextProperty, new Binding
+            callForwardingLabel.SetBinding(Label.FormattedTextProperty, new Binding
             {
                 Path = "Values",
                 Mode = BindingMode.OneWay,
@@ -239,7 +239,7 @@ namespace FmcApp.Pages
                     {
                         username,
                         buttonsLayout,
-                        cfLabel,
+                        callForwardingLabel,
                         parallelCallLabel,
                         new StackLayout
                         {

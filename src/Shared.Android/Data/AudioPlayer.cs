@@ -89,8 +89,8 @@ namespace Shared.Data
         {
                 try
             {
-                Java.IO.File myfile = new Java.IO.File(filePath);
-                var uri = Android.Support.V4.Content.FileProvider.GetUriForFile(m_context, m_context.PackageName + ".fileprovider", myfile);
+                Java.IO.File file = new Java.IO.File(filePath);
+                var uri = Android.Support.V4.Content.FileProvider.GetUriForFile(m_context, m_context.PackageName + ".fileprovider", file);
                 var intent = new Intent(Intent.ActionView, uri);
                 intent.SetFlags(ActivityFlags.GrantReadUriPermission);
                 m_context.StartActivity(intent);
